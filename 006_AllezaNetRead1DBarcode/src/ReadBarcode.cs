@@ -1,0 +1,425 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace Alleza.Net.Read1DBarcode
+{
+    public class ReadBarcode
+    {
+        private string key;
+
+        public void SetLicenseKey(string strKey)
+        {
+            key = strKey;
+        }
+
+        private double dThreshold = 0;
+        private float[] histogram;
+        private int nRotation = 0;
+        private List<BarcodesInfo> BCInfoList = new List<BarcodesInfo>();
+        private struct BarcodesInfo
+        {
+            public string strBCData;
+            public string strType;
+            public string strResult;
+            public int nScore;
+            public int nRotation;
+            public bool bDecoded;
+            public int x1;
+            public int x2;
+        }
+
+        /// <summary>
+        /// Shows a modal message box before every scan, so this blocks on user input and needs a UI
+        /// thread. Results accumulate in BCInfoList across calls; it is never cleared here.
+        /// </summary>
+        public void Read(Bitmap wb, int nScans)
+        {
+
+
+                System.Windows.Forms.MessageBox.Show("This is demo version, Press OK button to continue, please order Alleza .NET 1D Barcode Reader SDK from http://www.barcode-sdk.example");
+
+                VScanPage(wb, nScans);
+
+
+        }
+        Bitmap wbRect;
+
+        /**
+        *  Perform a virtical histogram and barcode extraction on the orrigional image,
+        *  storing that verticle scan in the Vector histogram
+        */
+        public void VScanPage(Bitmap wb, int numscans)
+        {
+            // Bands are ImageHeight / numscans rows tall. The loop starts at i = 1, so band 0 at
+            // the top is never scanned and only numscans - 1 bands are read. With height 100 and 5
+            // scans, rows 20-99 are covered in four 20-row bands.
+            int ImageHeight = wb.Height;
+            int ImageWidth = wb.Width;
+            dThreshold = 0;
+            // One shared histogram sized to the full width. VerticalHistogram overwrites every
+            // entry per band, so no reset is needed between bands.
+            histogram = new float[ImageWidth];
+
+            //每行扫描
+            for (int i = 1; i < numscans; ++i)
+            {
+                int scanStartHeight = (i) * (ImageHeight / numscans);
+                int scanEndHeight = ((i) * (ImageHeight / numscans)) + ImageHeight / numscans;
+                // The band is copied pixel by pixel into its own bitmap, so band-local row 0 maps
+                // to source row scanStartHeight.
+                wbRect = new Bitmap(ImageWidth, scanEndHeight - scanStartHeight);
+                //扫描行开始
+                for (int j = scanStartHeight; j < scanEndHeight; ++j)
+                {
+                    //扫描行中所有列
+                    for (int k = 0; k < ImageWidth; ++k)
+                    {
+                        Color pixel = wb.GetPixel(k, j);
+                        wbRect.SetPixel(k, j - scanStartHeight, pixel);
+
+                    }
+                }
+                ImageScanner(wbRect, scanStartHeight, scanEndHeight);
+
+            }
+
+
+        }
+
+        //3.扫描每行的条码
+        public string ImageScanner(Bitmap wb, int startheight, int endheight)
+        {
+            string strRows = "";
+            int nWidth = wb.Width;
+            //检查每列的位置的灰度值
+            VerticalHistogram(wb, startheight, endheight, histogram);
+
+            string strBarCodePosInfo = "";
+            for (int i = 0; i < nWidth; ++i)
+            {
+                // Columns at or below the band threshold are dark and marked "x". The string has
+                // one character per column, so band x-positions index it directly.
+                if (histogram[i] <= dThreshold)
+                {
+                    strBarCodePosInfo = strBarCodePosInfo + "x";
+                }
+                else
+                    strBarCodePosInfo = strBarCodePosInfo + "y";
+
+            }
+
+            CBarcodeScanner1 BarCodeDecoder = new CBarcodeScanner1(); ;
+            BarCodeDecoder.dThreshold = dThreshold;
+            strRows = BarCodeDecoder.Scanner(histogram, nWidth);
+
+            // nListPos always equals bc, so the write-back replaces the same entry. BarcodesInfo
+            // is a struct, which makes the write-back necessary because bcinfo is a copy.
+            int nListPos = 0;
+            for (int bc = 0; bc < BCInfoList.Count; bc++)
+            {
+                BarcodesInfo bcinfo = BCInfoList[bc];
+                if (!bcinfo.bDecoded)
+                {
+                    string temp = strBarCodePosInfo.SubstringEx(bcinfo.x1, bcinfo.x2 - bcinfo.x1);
+                    int l = 0;
+                    for (int j = 0; j < bcinfo.x2 - bcinfo.x1; j++)
+                    {
+                        if (temp.SubstringEx(j, 1) == "x")
+                            l++;
+                    }
+                    // A stored hit is marked decoded when at most 20% of its x1..x2 span is dark
+                    // in this band. For a 50-column span, 10 dark columns or fewer qualify. Marked
+                    // entries are then skipped by the duplicate check in DecodeBC.
+                    if (l <= (double)temp.Length * 0.2) //定位
+                    {
+                        bcinfo.bDecoded = true;
+                        BCInfoList[nListPos] = bcinfo;
+                    }
+                }
+                nListPos++;
+            }
+
+            if (strRows != "")
+            {
+                SplitAndDecode(strRows);
+            }
+
+
+            return "";
+        }
+
+        /**
+      *  Computes a verticle histogram of all the data within the given vector
+      *  range of the image file and the desired output array of floats
+      */
+        public void VerticalHistogram(Bitmap wb, int startheight, int endheight, float[] histogram)
+        {
+            int defWidth = wb.Width;
+            int defHeight = wb.Height;
+            float[] sum = new float[defWidth];
+            float Max = 0;
+            float Min = 255;
+            uint width = (uint)defWidth;
+            uint height = (uint)defHeight;
+            int i, j;
+            int xx;
+            float gray;
+            int starth, endh;
+            // Only a few rows around the band's vertical middle are sampled. For a 20-row band
+            // starth = 9 and endh = 13, which gives 4 rows.
+            starth = ((endheight - startheight) / 2) - 1;
+            if (starth + 4 > (endheight - startheight))
+                endh = (endheight - startheight) / 2;
+            else
+                endh = starth + 4;
+
+            int jj = 0;
+            for (j = starth; j < endh; ++j)
+            {
+                for (i = 0; i < (int)width; ++i)
+                {
+
+                    Color Pixel = wb.GetPixel(i, j);
+                    uint R = Convert.ToUInt32(Pixel.R);
+                    uint G = Convert.ToUInt32(Pixel.G);
+                    uint B = Convert.ToUInt32(Pixel.B);
+                    gray = (float)(R + G + B) / 3;
+                    sum[i] = sum[i] + gray;
+                }
+                ++jj;
+            }
+            for (xx = 0; xx < (int)width; ++xx)
+            {
+                histogram[xx] = 0;
+                // Divides by a fixed 4 whatever the row count jj, so bands too short for 4 sampled
+                // rows give a lower average.
+                histogram[xx] = sum[xx] / 4;
+                if (histogram[xx] > Max)
+                    Max = histogram[xx];
+                if (histogram[xx] < Min)
+                    Min = histogram[xx];
+            }
+            // Threshold is the brightness range divided by 1.6 and is not offset by Min. Max 200
+            // and Min 40 give 100.
+            dThreshold = (Max - Min) / 1.6;
+        }
+
+        public void SplitAndDecode(string strData)
+        {
+            int nStart = 0;
+            for (int temp = 0; temp != -1; temp++)
+            {
+                // Each record is "result\r" followed by two 5-digit positions (start, end) and
+                // then '\n'. Text after the last '\n' is ignored.
+                temp = strData.IndexOf('\n', temp);
+                if (temp == -1) return;
+                string strTemp = strData.SubstringEx(0, temp).SubstringEx(nStart);
+                string strResult = strTemp.SubstringEx(0, strTemp.IndexOf('\r'));
+                string strTEMP1 = strTemp.SubstringEx(strTemp.IndexOf('\r') + 1, 10);
+                // Convert.ToInt32 throws FormatException if the 5 characters are not digits.
+                int nAPos = Convert.ToInt32(strTEMP1.SubstringEx(0, 5));
+                int nAPos1 = Convert.ToInt32(strTEMP1.SubstringEx(5, 5));
+                DecodeBC(strResult, nAPos, nAPos1);
+                nStart = temp + 1;
+            }
+        }
+
+
+        public string DecodeBC(string strBCBin, int nPosX, int nPosX1)
+        {
+
+            // Bit strings under 20 characters are dropped before type detection.
+            if (strBCBin.Length < 20)
+                return "";
+            string strResult = "";
+            string strType = "";
+            CBarcodeType BCType = new CBarcodeType();
+            int nBarType = BCType.CheckType(strBCBin);
+            // The case numbers must match the BarcodeType values returned by CheckType.
+            switch (nBarType)
+            {
+                case 1:
+                    CCode39Decoder Decoder39 = new CCode39Decoder();
+                    strResult = Decoder39.Decode(strBCBin);
+                    strType = "Code39";
+                    break;
+                case 6:
+                    CCodaBarDecoder DecoderCodaBar = new CCodaBarDecoder();
+                    strResult = DecoderCodaBar.Decode(strBCBin);
+                    strType = "Codabar";
+                    break;
+                case 2:
+                    CCode11Decoder Decoder11 = new CCode11Decoder();
+                    strResult = Decoder11.Decode(strBCBin);
+                    strType = "Code11";
+                    break;
+                case 7:
+                    CCode128Decoder Decoder128 = new CCode128Decoder();
+                    Decoder128.InitValue();
+                    strResult = Decoder128.Decode(strBCBin);
+                    strType = "Code128";
+                    break;
+                case 8:
+                    CEanUpcaDecoder DecoderEAN = new CEanUpcaDecoder();
+                    strResult = DecoderEAN.Decode(strBCBin);
+                    strType = DecoderEAN.strType; //EAN13 or UPCA
+                    break;
+                case 3:
+                    CCode25IntDecoder Decoder25int = new CCode25IntDecoder();
+                    strResult = Decoder25int.Decode(strBCBin);
+                    strType = "Interleaved25";
+                    break;
+                case 4:
+                    CCode25IndDecoder Decoder25ind = new CCode25IndDecoder();
+                    strResult = Decoder25ind.Decode(strBCBin);
+                    strType = "Industrial25";
+                    break;
+                case 5:
+                    CMatrix25Decoder DecoderMatrix = new CMatrix25Decoder();
+                    strResult = DecoderMatrix.Decode(strBCBin);
+                    strType = "Matrix25";
+                    break;
+                case 9:
+                    CUpceDecoder DecoderUPCE = new CUpceDecoder();
+                    strResult = DecoderUPCE.Decode(strBCBin);
+                    strType = "UPC-E";
+                    break;
+                case 0:
+                    strResult = "";
+                    break;
+                default:
+                    break;
+            }
+            // Single-character results are discarded. Each "?" marks an unreadable symbol and
+            // lowers the score by its share of the length. For 10 characters with 2 "?", the score
+            // is 100 - 20 = 80. Anything under 60 is rejected.
+            if (strResult.Length >= 2)
+            {
+                int nScore,nActaulLen = 0;
+                for (int i = 0; i < strResult.Length; i++)
+                {
+                    if (strResult.SubstringEx(i,1) == "?")
+                        nActaulLen++;
+                }
+                if (strResult.IndexOf("?") == -1)
+                    nScore = 100;
+                else
+                nScore = 100 - Convert.ToInt32(Convert.ToDouble(nActaulLen) / Convert.ToDouble(strResult.Length) * 100);
+                if (nScore < 60) return "";
+                //去重
+                bool bAdd = true;
+                int h = 0;
+                for (int i = 0; i < BCInfoList.Count; i++)
+                {
+                    BarcodesInfo bcinfo = BCInfoList[i];
+                    // A new read counts as the same barcode when both ends lie within 10 pixels of
+                    // a stored entry with the same type and rotation that is not yet marked
+                    // decoded.
+                    if (Math.Abs(bcinfo.x1 - nPosX) <= 10 && Math.Abs(bcinfo.x2 - nPosX1) <= 10 && bcinfo.strType == strType && !bcinfo.bDecoded && bcinfo.nRotation == nRotation)
+                    {
+                        // A higher score replaces the stored entry, and bAdd remains true so the
+                        // new one is appended. A lower or equal score keeps the stored entry and
+                        // drops the new one.
+                        if (bcinfo.nScore < nScore)
+                        {
+                            BCInfoList.RemoveAt(h);
+                            break;
+                        }
+                        else
+                        {
+                            bAdd = false;
+                            break;
+                        }
+                    }
+                    h++;
+                }
+                if (bAdd)
+                {
+                    BarcodesInfo bcInfo;
+                    bcInfo.strResult = strResult;
+                    bcInfo.strType = strType;
+                    bcInfo.strBCData = strBCBin;
+                    bcInfo.nScore = nScore;
+                    bcInfo.x1 = nPosX;
+                    bcInfo.x2 = nPosX1;
+                    bcInfo.bDecoded = false;
+                    bcInfo.nRotation = nRotation;
+                    {
+                        BCInfoList.Add(bcInfo);
+                    }
+                }
+
+
+            }
+
+            return strResult;
+        }
+
+        //5.补充--截取图像部分
+        public int ReadImage(Bitmap wb, int x, int y, int nHeight, int nWidth, int nScans)
+        {
+            Bitmap wbRect = CropImage(wb, x, y, nWidth, nHeight);
+            wbRect = wb;
+            int nCount = 0;
+            Read(wbRect, nScans);
+            // Returns the total number of stored entries, including those from earlier calls.
+            nCount = BCInfoList.Count; //统计1位条码的数量
+            return nCount;
+        }
+        //5.1 补充--截取图像部分,被5调用
+        private Bitmap CropImage(Bitmap Source, int XOffset, int YOffset, int Width, int Height)
+        {
+            int SourceWidth = Source.Width;
+
+            Bitmap Result = new Bitmap(Width, Height);
+            Color[] buffer = new Color[Width * Height];
+            for (int i = 0; i <= Height - 1; i++)
+            {
+                int src = XOffset + (YOffset + i) * SourceWidth, dest = i * Width;
+                Array.Copy(buffer, src, buffer, dest, Width);
+            }
+            return Result;
+        }
+
+        //6.继续添加如果检测出来了多个条码，读取条码的标识
+        public string GetBarCodeType(int nIndex)
+        {
+            // Negative indexes are not rejected and would throw from the list indexer. The loop
+            // ends with bcThis = BCInfoList[nIndex].
+            if (nIndex > (BCInfoList.Count - 1))
+                return "";
+            BarcodesInfo bcThis = new BarcodesInfo();
+            for (int i = 0; i <= nIndex; i++)
+            {
+                bcThis = BCInfoList[i];
+            }
+            return bcThis.strType;
+        }
+        //6.1
+        public string GetBarCodeValue(int nIndex)
+        {
+            if (nIndex > (BCInfoList.Count - 1))
+                return "";
+            BarcodesInfo bcThis = new BarcodesInfo();
+            for (int i = 0; i <= nIndex; i++)
+            {
+                bcThis = BCInfoList[i];
+            }
+            return bcThis.strResult;
+        }
+        //6.2
+        public int GetBarCodeScore(int nIndex)
+        {
+            if (nIndex > (BCInfoList.Count - 1))
+                return 0;
+            BarcodesInfo bcThis = new BarcodesInfo();
+            for (int i = 0; i <= nIndex; i++)
+            {
+                bcThis = BCInfoList[i];
+            }
+            return bcThis.nScore;
+        }
+    }
+}
