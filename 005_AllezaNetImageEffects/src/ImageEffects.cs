@@ -37,6 +37,9 @@ public class ImageEffects
 	}
 	public void SetSource(Bitmap bitmap)
 	{
+		sourceBitmap=bitmap;
+		width=bitmap.Width;
+		height=bitmap.Height;
 	}
 	/// <summary>
 	/// Out-of-range coordinates are clamped to the nearest edge pixel, so filters can read windows
