@@ -121,7 +121,7 @@ namespace Alleza.Net.Read1DBarcode
 	        {
 		        return ".";
 	        }
-	        else if (pattern == "0011111")
+	        else if (pattern == "0010101")
 	        {
 		        return "+";
 	        }

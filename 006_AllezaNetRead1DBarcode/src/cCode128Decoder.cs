@@ -36,8 +36,7 @@ namespace Alleza.Net.Read1DBarcode
 			SetValue("10011001000", "&",      "&",       "06");
 			SetValue("10011000100", "'",      "'",       "07");
 			SetValue("10001100100", "(",      "(",       "08");
-			// This row has empty A and B entries. parsePattern turns an empty result into '?'.
-			SetValue("11001001000", "",       "",        "09");
+			SetValue("11001001000", ")",      ")",       "09");
 			SetValue("11001000100", "*",      "*",       "10");
 			SetValue("11000100100", "+",      "+",       "11");
 			SetValue("10110011100", ",",      ",",       "12");

@@ -81,7 +81,7 @@ namespace ReadBarcoderDecoders.Helper
 			//pattern .
 			if (pattern == "1010100") return ".";
 			//pattern +
-			if (pattern == "0011111") return "+";
+			if (pattern == "0010101") return "+";
 			//no match found
 			return "?";
 		}
