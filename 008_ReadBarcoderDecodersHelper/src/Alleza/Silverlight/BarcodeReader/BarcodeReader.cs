@@ -9,6 +9,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls.Primitives;
 using ReadBarcoderDecoders.Helper;
+using CCode128Decoder = Alleza.Net.Read1DBarcode.CCode128Decoder;
+using CEanUpcaDecoder = Alleza.Net.Read1DBarcode.CEanUpcaDecoder;
+using CUpceDecoder = Alleza.Net.Read1DBarcode.CUpceDecoder;
 namespace Alleza.Silverlight.BarcodeReader
 {
     public class BarcodeReader
