@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using ZXing;
+using Xunit;
+
+namespace Alleza.Tests
+{
+    /// <summary>
+    /// What the 1D barcode readers must read, on drawn barcodes. 006's reader and the Silverlight
+    /// one (008 with 006's joined decoders) each run these through their own class.
+    /// </summary>
+    public abstract class SymbologyReads
+    {
+        /// <summary>
+        /// Reads an image of the modules as the reader's caller does and returns each entry that
+        /// ReadImage counts through the getters, then what the getters give one past the last.
+        /// </summary>
+        protected abstract List<Tuple<string, string, int>> Read(string strModules);
+
+        void AssertRead(string strType, string strValue, string strModules)
+        {
+            // Every band sees the barcode, and it still makes one entry.
+            Assert.Equal(new[] { Tuple.Create(strType, strValue, 100), Tuple.Create("", "", 0) }, Read(strModules));
+        }
+
+        // Each value holds the symbology's whole character set, so a wrong table entry shows.
+        [Fact] public void Code39() { AssertRead("Code39", Code39Text, Barcodes.Modules(BarcodeFormat.CODE_39, Code39Text)); }
+        [Fact] public void Codabar() { AssertRead("Codabar", "0123456789-$:/.+", Barcodes.Modules(BarcodeFormat.CODABAR, "A0123456789-$:/.+B")); }
+        [Fact] public void Code11() { AssertRead("Code11", "0123456789-", Barcodes.Code11("0123456789-")); }
+        // Printable set B without '?', which the reader counts as unreadable; the digit run switches to set C.
+        [Fact] public void Code128() { AssertRead("Code128", Code128Text, Barcodes.Modules(BarcodeFormat.CODE_128, Code128Text)); }
+        [Fact] public void Ean13() { AssertRead("EAN 13", "5901234123457", Barcodes.Modules(BarcodeFormat.EAN_13, "5901234123457")); }
+        // The reader puts the parity digit, 0 here, before the eight digits of an EAN-8.
+        [Fact] public void Ean8() { AssertRead("EAN 8", "096385074", Barcodes.Modules(BarcodeFormat.EAN_8, "96385074")); }
+        [Fact] public void UpcA() { AssertRead("UPC-A", "0036000291452", Barcodes.Modules(BarcodeFormat.EAN_13, "0036000291452")); }
+        [Fact] public void Interleaved25() { AssertRead("Interleaved25", "0123456789", Barcodes.Interleaved25("0123456789")); }
+        [Fact] public void Industrial25() { AssertRead("Industrial25", "0123456789", Barcodes.Industrial25("0123456789")); }
+        [Fact] public void Matrix25() { AssertRead("Matrix25", "0123456789", Barcodes.Matrix25("0123456789")); }
+        [Fact] public void UpcE() { AssertRead("UPC-E", "04252614", Barcodes.Modules(BarcodeFormat.UPC_E, "04252614")); }
+
+        const string Code39Text = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ-. $/+%";
+        const string Code128Text = " !\"#$%&'()*+,-./:;<=>@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~012345";
+
+        [Fact]
+        public void ReadImageCountsEachBarcodeOfTheImage()
+        {
+            List<Tuple<string, string, int>> entries = Read(Barcodes.Interleaved25("1234") + new string('0', 40) + Barcodes.Matrix25("5678"));
+            Assert.Equal(new[] { Tuple.Create("Interleaved25", "1234", 100), Tuple.Create("Matrix25", "5678", 100), Tuple.Create("", "", 0) }, entries);
+        }
+
+        [Fact]
+        public void AnImageWithoutBarcodeGivesNoEntryAndEmptyGetters()
+        {
+            Assert.Equal(new[] { Tuple.Create("", "", 0) }, Read(""));
+        }
+    }
+}
