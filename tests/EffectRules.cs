@@ -93,6 +93,9 @@ namespace Alleza.Tests
             AssertRgb(60, 60, 0, pixels[2, 2]);
             AssertRgb(60, 60, 0, pixels[4, 4]);
             AssertRgb(120, 120, 0, pixels[7, 5]);
+            // The blocks on the top and left edges are painted too, from their corner sample.
+            AssertRgb(0, 0, 0, pixels[1, 1]);
+            AssertRgb(60, 0, 0, pixels[4, 0]);
         }
 
         [Fact]

@@ -66,6 +66,17 @@ namespace Alleza.Tests
         }
 
         [Fact]
+        public void FocalBWAfterAnOffsetChoiceMovesTheCentreAndPaintsInPlace()
+        {
+            Bitmap bitmap = Make(20, 20, (x, y) => Rgb(200, 100, 50));
+            ImageEffects effects = Open(bitmap);
+            effects.SetChoose(bitmap, 5, 5);
+            effects.FocalBW();
+            AssertRgb(117, 117, 117, bitmap.GetPixel(0, 0).ToArgb());
+            AssertRgb(200, 100, 50, bitmap.GetPixel(19, 19).ToArgb());
+        }
+
+        [Fact]
         public void RedGreenAndBlueEachShiftTheirOwnChannelOnly()
         {
             Bitmap bitmap = Make(1, 1, (x, y) => Rgb(100, 100, 100));

@@ -581,9 +581,9 @@ public class ImageEffects
 				else
 					color = GetColor(j, i, Matrix, nMsize);
 
-				for (int k = j-nVal; k <= j+nVal && k < width &&  k > 0 ;k++)
+				for (int k = Math.Max(j-nVal, 0); k <= j+nVal && k < width ;k++)
 				{
-					for (int l = i-nVal; l <= i+nVal && l < height &&  l > 0 ;l++)
+					for (int l = Math.Max(i-nVal, 0); l <= i+nVal && l < height ;l++)
 					{
 						SetPixel(k, l ,color);
 					}
