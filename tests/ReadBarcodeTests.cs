@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Alleza.Net.Read1DBarcode;
+using Xunit;
 
 namespace Alleza.Tests
 {
@@ -11,20 +12,28 @@ namespace Alleza.Tests
     /// </summary>
     public class ReadBarcodeTests : SymbologyReads
     {
-        protected override List<Tuple<string, string, int>> Read(string strModules)
+        protected override List<Tuple<string, string, int>> Read(int[] pixels, int nWidth, int nHeight, int x, int y, int nRegionHeight, int nRegionWidth)
         {
-            int nWidth;
-            int[] pixels = Barcodes.Draw(strModules, 2, 100, out nWidth);
-            Bitmap bitmap = new Bitmap(nWidth, 100);
-            for (int x = 0; x < nWidth; x++)
-                for (int y = 0; y < 100; y++)
-                    bitmap.SetPixel(x, y, Color.FromArgb(pixels[y * nWidth + x]));
+            Bitmap bitmap = new Bitmap(nWidth, nHeight);
+            for (int i = 0; i < nWidth; i++)
+                for (int j = 0; j < nHeight; j++)
+                    bitmap.SetPixel(i, j, Color.FromArgb(pixels[j * nWidth + i]));
             ReadBarcode reader = new ReadBarcode();
-            int nCount = DemoNotice.PressOk(() => reader.ReadImage(bitmap, 0, 0, bitmap.Height, bitmap.Width, 5));
+            int nCount = DemoNotice.PressOk(() => reader.ReadImage(bitmap, x, y, nRegionHeight, nRegionWidth, 5));
             List<Tuple<string, string, int>> entries = new List<Tuple<string, string, int>>();
             for (int i = 0; i <= nCount; i++)
                 entries.Add(Tuple.Create(reader.GetBarCodeType(i), reader.GetBarCodeValue(i), reader.GetBarCodeScore(i)));
             return entries;
+        }
+
+        [Fact]
+        public void ABarcodeInTheTopBandOnlyIsRead()
+        {
+            int nWidth;
+            int[] pixels = Barcodes.Draw(Barcodes.Matrix25("5678"), 2, 100, out nWidth);
+            for (int i = 20 * nWidth; i < pixels.Length; i++)
+                pixels[i] = -1;
+            Assert.Equal(new[] { Tuple.Create("Matrix25", "5678", 100), Tuple.Create("", "", 0) }, Read(pixels, nWidth, 100, 0, 0, 100, nWidth));
         }
     }
 }

@@ -12,10 +12,21 @@ namespace Alleza.Tests
     public abstract class SymbologyReads
     {
         /// <summary>
-        /// Reads an image of the modules as the reader's caller does and returns each entry that
-        /// ReadImage counts through the getters, then what the getters give one past the last.
+        /// Reads the given region of an image of ARGB pixels as the reader's caller does and
+        /// returns each entry that ReadImage counts through the getters, then what the getters
+        /// give one past the last.
         /// </summary>
-        protected abstract List<Tuple<string, string, int>> Read(string strModules);
+        protected abstract List<Tuple<string, string, int>> Read(int[] pixels, int nWidth, int nHeight, int x, int y, int nRegionHeight, int nRegionWidth);
+
+        /// <summary>
+        /// Reads the whole of a 100-row image of the modules.
+        /// </summary>
+        protected List<Tuple<string, string, int>> Read(string strModules)
+        {
+            int nWidth;
+            int[] pixels = Barcodes.Draw(strModules, 2, 100, out nWidth);
+            return Read(pixels, nWidth, 100, 0, 0, 100, nWidth);
+        }
 
         void AssertRead(string strType, string strValue, string strModules)
         {
@@ -30,10 +41,15 @@ namespace Alleza.Tests
         // Printable set B without '?', which the reader counts as unreadable; the digit run switches to set C.
         [Fact] public void Code128() { AssertRead("Code128", Code128Text, Barcodes.Modules(BarcodeFormat.CODE_128, Code128Text)); }
         [Fact] public void Ean13() { AssertRead("EAN 13", "5901234123457", Barcodes.Modules(BarcodeFormat.EAN_13, "5901234123457")); }
-        // The reader puts the parity digit, 0 here, before the eight digits of an EAN-8.
-        [Fact] public void Ean8() { AssertRead("EAN 8", "096385074", Barcodes.Modules(BarcodeFormat.EAN_8, "96385074")); }
+        [Fact] public void Ean8() { AssertRead("EAN 8", "96385074", Barcodes.Modules(BarcodeFormat.EAN_8, "96385074")); }
         [Fact] public void UpcA() { AssertRead("UPC-A", "0036000291452", Barcodes.Modules(BarcodeFormat.EAN_13, "0036000291452")); }
-        [Fact] public void Interleaved25() { AssertRead("Interleaved25", "0123456789", Barcodes.Interleaved25("0123456789")); }
+        [Fact]
+        public void Interleaved25()
+        {
+            AssertRead("Interleaved25", "0123456789", Barcodes.Interleaved25("0123456789"));
+            // Its middle five modules are narrow bar, space, bar, as in an EAN's centre guard.
+            AssertRead("Interleaved25", "341278", Barcodes.Interleaved25("341278"));
+        }
         [Fact] public void Industrial25() { AssertRead("Industrial25", "0123456789", Barcodes.Industrial25("0123456789")); }
         [Fact] public void Matrix25() { AssertRead("Matrix25", "0123456789", Barcodes.Matrix25("0123456789")); }
         [Fact] public void UpcE() { AssertRead("UPC-E", "04252614", Barcodes.Modules(BarcodeFormat.UPC_E, "04252614")); }
@@ -46,6 +62,16 @@ namespace Alleza.Tests
         {
             List<Tuple<string, string, int>> entries = Read(Barcodes.Interleaved25("1234") + new string('0', 40) + Barcodes.Matrix25("5678"));
             Assert.Equal(new[] { Tuple.Create("Interleaved25", "1234", 100), Tuple.Create("Matrix25", "5678", 100), Tuple.Create("", "", 0) }, entries);
+        }
+
+        [Fact]
+        public void ReadImageReadsOnlyTheGivenRegion()
+        {
+            int nWidth;
+            int[] pixels = Barcodes.Draw(Barcodes.Interleaved25("1234") + new string('0', 40) + Barcodes.Matrix25("5678"), 2, 100, out nWidth);
+            // The Matrix 2 of 5 barcode starts at module 96, after twenty modules of quiet zone.
+            List<Tuple<string, string, int>> entries = Read(pixels, nWidth, 100, 152, 20, 80, nWidth - 152);
+            Assert.Equal(new[] { Tuple.Create("Matrix25", "5678", 100), Tuple.Create("", "", 0) }, entries);
         }
 
         [Fact]

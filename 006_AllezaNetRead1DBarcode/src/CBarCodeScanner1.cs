@@ -31,9 +31,10 @@ namespace Alleza.Net.Read1DBarcode
                 }
             }
 
-            // Tries module scales from 0.9 to 3 times the narrowest width. Each candidate that
-            // passes is appended, so one line can give several results.
-            for (float rate = 0.9f; rate <= 3; rate += 0.1f)
+            // Tries module scales from 0.9 to 3 times the narrowest width, rounded to tenths so
+            // that the last one is exactly 3. Each candidate that passes is appended, so one line
+            // can give several results.
+            for (float rate = 0.9f; rate <= 3; rate = (float)Math.Round(rate + 0.1f, 1))
             {
                 string strBlank = "";
                 int startPos = -1;

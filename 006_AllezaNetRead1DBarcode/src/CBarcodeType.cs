@@ -15,6 +15,8 @@ namespace Alleza.Net.Read1DBarcode
                 return (int)BarcodeType.MatrixType;
             else if (strBCData.StartsWith("100101101101") && strBCData.EndsWith("100101101101"))
                 return (int)BarcodeType.Code39Type;
+            else if (strBCData.StartsWith("1010") && strBCData.EndsWith("1101"))
+                return (int)BarcodeType.Code25IntType;
             else if (strBCData.StartsWith("101") && strBCData.SubstringEx(strBCData.Length / 2 - 2, 5) == "01010" && strBCData.EndsWith("101"))
                 return (int)BarcodeType.EanupcaType;
             else if (strBCData.StartsWith("101") && strBCData.EndsWith("010101"))
@@ -25,8 +27,6 @@ namespace Alleza.Net.Read1DBarcode
                 return (int)BarcodeType.Code11Type;
             else if ((strBCData.StartsWith("11010000100") || strBCData.StartsWith("11010010000") || strBCData.StartsWith("11010011100")) && (strBCData.EndsWith("1100011101011"))) //仅扫描了编码A
                 return (int)BarcodeType.Code128Type;
-            else if (strBCData.StartsWith("1010") && strBCData.EndsWith("1101"))
-                return (int)BarcodeType.Code25IntType;
             else if (strBCData.StartsWith("11011010") && strBCData.EndsWith("1101011"))
                 return (int)BarcodeType.Code25IndType;
             else

@@ -89,11 +89,11 @@ namespace Alleza.Net.Read1DBarcode
 		        // plain letters.
 		        return "A";
 	        }
-	        else if (pattern == "0001011")
+	        else if (pattern == "0101001")
 	        {
 		        return "B";
 	        }
-	        else if (pattern == "0101001")
+	        else if (pattern == "0001011")
 	        {
 		        return "C";
 	        }

@@ -52,9 +52,9 @@ namespace Alleza.Net.Read1DBarcode
         */
         public void VScanPage(Bitmap wb, int numscans)
         {
-            // Bands are ImageHeight / numscans rows tall. The loop starts at i = 1, so band 0 at
-            // the top is never scanned and only numscans - 1 bands are read. With height 100 and 5
-            // scans, rows 20-99 are covered in four 20-row bands.
+            // Bands are ImageHeight / numscans rows tall, and the last one also takes the rows
+            // left over at the bottom. With height 102 and 5 scans, the bands start at rows 0,
+            // 20, 40, 60 and 80, and the last one is 22 rows tall.
             int ImageHeight = wb.Height;
             int ImageWidth = wb.Width;
             dThreshold = 0;
@@ -63,10 +63,10 @@ namespace Alleza.Net.Read1DBarcode
             histogram = new float[ImageWidth];
 
             //每行扫描
-            for (int i = 1; i < numscans; ++i)
+            for (int i = 0; i < numscans; ++i)
             {
                 int scanStartHeight = (i) * (ImageHeight / numscans);
-                int scanEndHeight = ((i) * (ImageHeight / numscans)) + ImageHeight / numscans;
+                int scanEndHeight = i == numscans - 1 ? ImageHeight : ((i) * (ImageHeight / numscans)) + ImageHeight / numscans;
                 // The band is copied pixel by pixel into its own bitmap, so band-local row 0 maps
                 // to source row scanStartHeight.
                 wbRect = new Bitmap(ImageWidth, scanEndHeight - scanStartHeight);
@@ -82,6 +82,7 @@ namespace Alleza.Net.Read1DBarcode
                     }
                 }
                 ImageScanner(wbRect, scanStartHeight, scanEndHeight);
+                wbRect.Dispose();
 
             }
 
@@ -361,7 +362,6 @@ namespace Alleza.Net.Read1DBarcode
         public int ReadImage(Bitmap wb, int x, int y, int nHeight, int nWidth, int nScans)
         {
             Bitmap wbRect = CropImage(wb, x, y, nWidth, nHeight);
-            wbRect = wb;
             int nCount = 0;
             Read(wbRect, nScans);
             // Returns the total number of stored entries, including those from earlier calls.
@@ -371,14 +371,11 @@ namespace Alleza.Net.Read1DBarcode
         //5.1 补充--截取图像部分,被5调用
         private Bitmap CropImage(Bitmap Source, int XOffset, int YOffset, int Width, int Height)
         {
-            int SourceWidth = Source.Width;
-
             Bitmap Result = new Bitmap(Width, Height);
-            Color[] buffer = new Color[Width * Height];
             for (int i = 0; i <= Height - 1; i++)
             {
-                int src = XOffset + (YOffset + i) * SourceWidth, dest = i * Width;
-                Array.Copy(buffer, src, buffer, dest, Width);
+                for (int j = 0; j <= Width - 1; j++)
+                    Result.SetPixel(j, i, Source.GetPixel(XOffset + j, YOffset + i));
             }
             return Result;
         }

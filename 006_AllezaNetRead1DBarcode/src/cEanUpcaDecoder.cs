@@ -75,8 +75,8 @@ namespace Alleza.Net.Read1DBarcode
 					        strType = "Unknown EAN/UPC-A";
 				        }
 				        // The first result digit is the parity index j. For UPC-A it is the
-				        // leading 0.
-				        str1 = j + strRes;
+				        // leading 0. EAN-8 has no parity digit.
+				        str1 = (strType == "EAN 8" ? "" : j.ToString()) + strRes;
 				        // The last three modules are the end guard and are not decoded.
 				        for (k = 0; k < strCentralGuardBar.Length - 3; k += 7)
 					        str1 = str1 + parsePattern(ExString.SubstringEx(strCentralGuardBar, k, 7), 1);

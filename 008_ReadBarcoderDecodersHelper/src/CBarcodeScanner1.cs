@@ -26,9 +26,9 @@ namespace ReadBarcoderDecoders.Helper
 					av += "y";
 			}
 
-			// Tries width rates from 0.9 to 3 in float steps of 0.1, so the same strip can yield
-			// several candidates.
-			for (float n = 0.9f; n <= 3; n += 0.1f)
+			// Tries width rates from 0.9 to 3 in steps of 0.1, rounded so that the last is exactly
+			// 3, so the same strip can yield several candidates.
+			for (float n = 0.9f; n <= 3; n = (float)Math.Round(n + 0.1f, 1))
 			{
 				string ss = "";
 				int start = -1, end = -1;

@@ -18,6 +18,10 @@ namespace ReadBarcoderDecoders.Helper
             if (strBCData.StartsWith("100101101101") &&
                 strBCData.EndsWith("100101101101"))
                 return (int)BarcodeTypes.eBCTYPE_CODE39;
+            //INT25 check
+            if (strBCData.StartsWith("1010") &&
+                strBCData.EndsWith("1101"))
+                return (int)BarcodeTypes.eBCTYPE_INT25;
             //Ean Check
             if (strBCData.StartsWith("101") &&
                 strBCData.SubstringEx(strBCData.Length / 2 - 2, 5) == "01010" &&
@@ -39,10 +43,6 @@ namespace ReadBarcoderDecoders.Helper
             if ((strBCData.StartsWith("11010000100") || strBCData.StartsWith("11010010000") || strBCData.StartsWith("11010011100")) &&
                 strBCData.EndsWith("1100011101011"))
                 return (int)BarcodeTypes.eBCTYPE_CODE128;
-            //INT25 check
-            if (strBCData.StartsWith("1010") &&
-                strBCData.EndsWith("1101"))
-                return (int)BarcodeTypes.eBCTYPE_INT25;
             // IND25 Check
             if (strBCData.StartsWith("11011010") &&
                 strBCData.EndsWith("1101011"))

@@ -65,9 +65,9 @@ namespace ReadBarcoderDecoders.Helper
 			//pattern A
 			if (pattern == "0011010") return "A";
 			//pattern B
-			if (pattern == "0001011") return "B";
+			if (pattern == "0101001") return "B";
 			//pattern C
-			if (pattern == "0101001") return "C";
+			if (pattern == "0001011") return "C";
 			//pattern D
 			if (pattern == "0001110") return "D";
 			//pattern -

@@ -67,9 +67,9 @@ namespace ReadBarcoderDecoders.Helper
 			//pattern A
 			if (pattern == "0011010") return "A";
 			//pattern B
-			if (pattern == "0001011") return "B";
+			if (pattern == "0101001") return "B";
 			//pattern C
-			if (pattern == "0101001") return "C";
+			if (pattern == "0001011") return "C";
 			//pattern D
 			if (pattern == "0001110") return "D";
 			//pattern -
@@ -83,7 +83,7 @@ namespace ReadBarcoderDecoders.Helper
 			//pattern .
 			if (pattern == "1010100") return ".";
 			//pattern +
-			if (pattern == "0011111") return "+";
+			if (pattern == "0010101") return "+";
 			//no match found
 			return "?";
 		}

@@ -156,7 +156,7 @@ namespace Alleza.Silverlight.BarcodeReader
             {
                 for (int i = 0; i < width; i++)
                 {
-                    uint pixel = (uint)wb.Pixels[k * width + i];
+                    uint pixel = (uint)wb.Pixels[j * width + i];
                     // The pixels are ARGB ints. These shifts isolate the R and G bytes, and the
                     // mask keeps B.
                     uint R = (pixel << 8 >> 24);
@@ -324,7 +324,6 @@ namespace Alleza.Silverlight.BarcodeReader
         public int ReadImage(WriteableBitmap wb, int x, int y, int nHeight, int nWidth, int nScans)
         {
             WriteableBitmap wbtmp = CropImage(wb, x, y, nWidth, nHeight);
-            wbtmp = wb;
             wbtmp.Invalidate();
             int n = 0;
             Read(wbtmp, nScans);
