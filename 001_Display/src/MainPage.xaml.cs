@@ -149,11 +149,12 @@ namespace Display
             w.Filter = "Bmp File(*.bmp)|*.bmp";
             if (w.ShowDialog() == true)
             {
-                var stream = w.OpenFile();
-                var img = ucImageViewer.GetCurrentImage();
-                // The output size is fixed at 100 and 100 rather than taken from the UI.
-                ucImageViewer.SaveBySizeBmp(stream, img, 100, 100);
-                stream.Close();
+                using (var stream = w.OpenFile())
+                {
+                    var img = ucImageViewer.GetCurrentImage();
+                    // The output size is fixed at 100 and 100 rather than taken from the UI.
+                    ucImageViewer.SaveBySizeBmp(stream, img, 100, 100);
+                }
             }
         }
 
@@ -163,10 +164,11 @@ namespace Display
             w.Filter = "Jpeg File(*.jpg)|*.jpg";
             if (w.ShowDialog() == true)
             {
-                var stream = w.OpenFile();
-                var img = ucImageViewer.GetCurrentImage();
-                ucImageViewer.SaveBySizeJpeg(stream, img, 100, 100);
-                stream.Close();
+                using (var stream = w.OpenFile())
+                {
+                    var img = ucImageViewer.GetCurrentImage();
+                    ucImageViewer.SaveBySizeJpeg(stream, img, 100, 100);
+                }
             }
         }
 
@@ -176,11 +178,12 @@ namespace Display
             w.Filter = "Png File(*.png)|*.png";
             if (w.ShowDialog() == true)
             {
-                var stream = w.OpenFile();
-                var img = ucImageViewer.GetCurrentImage();
-                // This PNG copy uses 500 and 350, unlike the 100 and 100 used for BMP and JPEG.
-                ucImageViewer.SaveBySizePng(stream, img, 500,350);
-                stream.Close();
+                using (var stream = w.OpenFile())
+                {
+                    var img = ucImageViewer.GetCurrentImage();
+                    // This PNG copy uses 500 and 350, unlike the 100 and 100 used for BMP and JPEG.
+                    ucImageViewer.SaveBySizePng(stream, img, 500,350);
+                }
             }
         }
 

@@ -181,6 +181,15 @@ namespace PDFEncoder
             // DateTime.Now already has Local kind, so ToLocalTime returns the same value.
             imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
+            // The file is chosen before any page is added, so a cancelled dialog leaves no pages
+            // pending for the next save.
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
             // Pages build up in the control and reach a file only through PDFCreateFile. This one
             // holds the image at the origin at 320x240 and two lines of 10-point Arial at (30,30)
             // on a 1024x700 page.
@@ -203,15 +212,9 @@ namespace PDFEncoder
             clrF.G = 0;
             clrF.B = 255;
 
-            SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
-            Stream stream;
-            if (dialog.ShowDialog() == true)
-            {
-                stream = dialog.OpenFile();
-                imageViewerControl1.PDFCreateFile(stream);
-                stream.Close();
-            }
+            Stream stream = dialog.OpenFile();
+            imageViewerControl1.PDFCreateFile(stream);
+            stream.Close();
 
         }
 
@@ -230,6 +233,15 @@ namespace PDFEncoder
             clrB.R = 0;
             clrB.G = 0;
             clrB.B = 0;
+
+            // The file is chosen before any page is added, so a cancelled dialog leaves no pages
+            // pending for the next save.
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
 
             imageViewerControl1.PDFAddText("testing1\ntesting2\ntesting3", new FontFamily("Arial"), 10, clrF, clrB, new Point(30, 30), 640, 480);
 
@@ -254,15 +266,9 @@ namespace PDFEncoder
             imageViewerControl1.PDFAddText("testing4\ntesting5\ntesting6", new FontFamily("Arial"), 20, clrF, clrB, new Point(500, 30), 1000, 480);
            
 
-            SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
-            Stream stream;
-            if (dialog.ShowDialog() == true)
-            {
-                stream = dialog.OpenFile();
-                imageViewerControl1.PDFCreateFile(stream);
-                stream.Close();
-            }
+            Stream stream = dialog.OpenFile();
+            imageViewerControl1.PDFCreateFile(stream);
+            stream.Close();
         }
 
         private void button11_Click(object sender, RoutedEventArgs e)
@@ -274,6 +280,15 @@ namespace PDFEncoder
             imageViewerControl1.PdfKeywords = "My Keywords";
             imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
+            // The file is chosen before any page is added, so a cancelled dialog leaves no pages
+            // pending for the next save.
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
             // Both pages are 1024x768; the first holds the image at 320x240 in the top-left
             // corner, the second stretches it over the whole page.
             imageViewerControl1.PDFAddImage(wbitmap, new Point(0, 0), 320, 240,1024,768);//Add first page 
@@ -281,16 +296,9 @@ namespace PDFEncoder
 
             imageViewerControl1.PDFAddImage(wbitmap, new Point(0, 0), 1024, 768, 1024,768);//Add second page 
 
-            SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = "Pdf File(*.pdf)|*.pdf";
-            Stream stream;
-            if (dialog.ShowDialog() == true)
-            {
-                stream = dialog.OpenFile();
-                imageViewerControl1.PDFCreateFile(stream);
-                stream.Close();
-
-            }
+            Stream stream = dialog.OpenFile();
+            imageViewerControl1.PDFCreateFile(stream);
+            stream.Close();
         }
 
         private void button12_Click(object sender, RoutedEventArgs e)

@@ -732,6 +732,15 @@ namespace Alleza.Silverlight
         {
             if (isdown)
             {
+                // A click with selection off, or with no rectangle drawn since the press, leaves
+                // the whole image chosen.
+                if (!UseSelRectangle || !(rectangle1.Width > 0 && rectangle1.Height > 0))
+                {
+                    isdown = false;
+                    isChoose = false;
+                    imageEffects.SetChoose(_currentImage, 0, 0);
+                    return;
+                }
                 // Scale is source size over displayed size: a 1000-pixel image shown 500 wide
                 // gives 2, so a 100-wide rectangle covers 200 source pixels.
                 double nXscale = imgSourceWidth / imgNewWidth;
@@ -775,10 +784,11 @@ namespace Alleza.Silverlight
         /// </summary>
         private void clearRectangle()
         {
-            // The undo entry must be taken before _currentImage is replaced, or the pre-effect
-            // state would be lost.
-            AddUndoBitmap(this._currentImage);
+            // The undo entry is the state after the effect, taken once GetSource has put a
+            // chosen region back, as a load or a turn pushes the state it leaves; Undo drops that
+            // newest entry and shows the one before it.
             this._currentImage = imageEffects.GetSource();
+            AddUndoBitmap(this._currentImage);
             // The stored original is a copy, so the next quarter turn starts from the edited
             // state.
             this.wbOriginalBitmapList[wbOriginalBitmapListSel] = new WriteableBitmap(_currentImage);
@@ -1816,6 +1826,8 @@ namespace Alleza.Silverlight
             if (openFileDialog.ShowDialog() == true)
             {
                 iSelImageIndex = 0;
+                wbOriginalBitmapListSel = 0;
+                _currentRotationAngle = 0;
                 m_bIsLoadImage = true;
                 FileInfo file = openFileDialog.File;
 
@@ -1826,6 +1838,7 @@ namespace Alleza.Silverlight
                     Stream inputstream = file.OpenRead();
                     MemoryStream ms = new MemoryStream();
                     inputstream.CopyTo(ms);
+                    inputstream.Close();
                     ms.Position = 0;
                     Tiff image = Tiff.ClientOpen("someArbitraryName", "r", ms, new TiffStream());
                     IEnumerable<WriteableBitmap> bitmaps = TiffUtility.ConvertToWriteableBitmaps(image);
@@ -1917,6 +1930,8 @@ namespace Alleza.Silverlight
                 return;
             }
             m_bIsLoadImage = true;
+            wbOriginalBitmapListSel = 0;
+            _currentRotationAngle = 0;
             if (this.ThumbnailAlignment == ThumbnailListAlignment.None)
             {
                 this.ThumbnailRegion.Visibility = Visibility.Collapsed;
@@ -3050,6 +3065,9 @@ namespace Alleza.Silverlight
                 ImageLeftDownY = e.GetPosition(LayoutRoot).Y;
 
                 bImageLeftDown = true;
+                // A new press starts a new rectangle, so a click without a drag has none.
+                rectangle1.Width = 0;
+                rectangle1.Height = 0;
                 RectCapLeft = e.GetPosition(imgCurrentImage).X;
                 RectCapTop = e.GetPosition(imgCurrentImage).Y;
 
@@ -3162,6 +3180,7 @@ namespace Alleza.Silverlight
                 if (MouseMoveImageX <= m_dOriginalBLeftDownPointX && MouseMoveImageY >= m_dOriginalBLeftDownPointY)
                 {
                     RectCapLeft = MouseMoveImageX;
+                    RectCapTop = m_dOriginalBLeftDownPointY;
                 }
                 else if (MouseMoveImageX < m_dOriginalBLeftDownPointX && MouseMoveImageY < m_dOriginalBLeftDownPointY)
                 {
@@ -3170,10 +3189,10 @@ namespace Alleza.Silverlight
                 }
                 else
                 {
-                    // In the remaining directions the corner keeps the smallest value seen so far,
-                    // so it never moves right or down past the press point.
-                    RectCapLeft = Math.Min(RectCapLeft, MouseMoveImageX);
-                    RectCapTop = Math.Min(RectCapTop, MouseMoveImageY);
+                    // In the remaining directions each edge is the nearer of the press point and
+                    // the pointer, so it never moves right or down past the press point.
+                    RectCapLeft = Math.Min(m_dOriginalBLeftDownPointX, MouseMoveImageX);
+                    RectCapTop = Math.Min(m_dOriginalBLeftDownPointY, MouseMoveImageY);
                 }
             }
         }
@@ -3241,8 +3260,11 @@ namespace Alleza.Silverlight
                     int nx = Convert.ToInt32(RectCapLeft * ow);
                     int ny = Convert.ToInt32(RectCapTop * oh);
 
-                    // The bitmap is allocated before the bounds check, so a region that runs off
-                    // the image leaves an empty bitmap of the chosen size in wbSelectBitmap.
+                    // A region that reaches or runs past the right or bottom edge is cut at it. The
+                    // bitmap is allocated before the bounds check, so a corner left of or above
+                    // the image leaves an empty bitmap in wbSelectBitmap.
+                    newWidth = Math.Min(newWidth, _currentImage.PixelWidth - nx);
+                    newHeight = Math.Min(newHeight, _currentImage.PixelHeight - ny);
                     wbSelectBitmap = new WriteableBitmap(newWidth, newHeight);
 
                     int _temp_width = Convert.ToInt32(_currentImage.PixelWidth);
@@ -3272,8 +3294,8 @@ namespace Alleza.Silverlight
 
         /// <summary>
         /// Cuts the same display-space region out of any page, scaled by that page's own size
-        /// against the shown size. Pages of other sizes get the matching share of their area. There
-        /// is no bounds check here; it returns null only when no layout size is known.
+        /// against the shown size. Pages of other sizes get the matching share of their area, cut
+        /// at the page's right and bottom edges; it returns null only when no layout size is known.
         /// </summary>
         private WriteableBitmap GetSelectRectWriteableBitmap(WriteableBitmap bitmap)
         {
@@ -3290,6 +3312,9 @@ namespace Alleza.Silverlight
             int newHeight = Convert.ToInt32(RectHeight * oh);
             int nx = Convert.ToInt32(RectCapLeft * ow);
             int ny = Convert.ToInt32(RectCapTop * oh);
+            // A region that reaches or runs past the page's right or bottom edge is cut at it.
+            newWidth = Math.Min(newWidth, bitmap.PixelWidth - nx);
+            newHeight = Math.Min(newHeight, bitmap.PixelHeight - ny);
 
             WriteableBitmap wbSelectBitmap2 = new WriteableBitmap(newWidth, newHeight);
 
@@ -3445,9 +3470,9 @@ namespace Alleza.Silverlight
                     bool? result = saveFileDialog.ShowDialog();
                     if (result == true)
                     {
-                        // Read and cleared only by the fax writer; the other branches use
-                        // wbSelectBitmap directly and leave the flag set.
-                        m_bIsCropToTiff = true;
+                        // Set only for the fax writer, which reads and clears it; the other
+                        // branches use wbSelectBitmap directly.
+                        m_bIsCropToTiff = imageCompression == ImageCompression.CCITTFAX3;
                         switch (imageCompression)
                         {
                             case ImageCompression.None:
