@@ -89,9 +89,9 @@ namespace Alleza.UWP.PDFViewerSDK
         {
             get
             {
-                // Loads a middle page on every read and unloads it straight away; with 10 pages
-                // this measures page 5.
-                IPage page = LoadPage(PageCount / 2);
+                // Loads a middle page on every read and unloads it straight away; page numbers
+                // are one-based, so with 10 pages this measures page 5 and with one page page 1.
+                IPage page = LoadPage((PageCount + 1) / 2);
                 string size = page.PageSize;
                 UnloadPage(page);
                 return size;
@@ -233,7 +233,8 @@ namespace Alleza.UWP.PDFViewerSDK
         {
             // Raises Closed on a worker thread and blocks there until a listener signals
             // WaitForClose, so pages are unloaded and the native document closed only after
-            // listeners confirm; if no listener ever signals, this await never completes.
+            // listeners confirm; with no listener it goes on at once, but if a listener never
+            // signals, this await never completes.
             await Task.Factory.StartNew(() => { raiseClosedAndWait(); });
             // Pages still loaded by callers are unloaded here, before closeDocument, so none
             // outlives the document it renders from.

@@ -14,6 +14,8 @@ namespace Alleza.UWP.PDFViewerSDK
 
 		private List<int> _pendingPages;
 
+		private bool _isLoading;
+
 		public event EventHandler<PageLoadedEventArgs> PageLoaded;
 
 		public PageLoader()
@@ -28,9 +30,9 @@ namespace Alleza.UWP.PDFViewerSDK
 				_pendingPages.Add(pageNumber);	
 			}
 			
-			// Only the call that makes the queue non-empty starts the loop; later calls just
-			// append to the running loop's queue.
-			if (_pendingPages.Count == 1)
+			// Only a call made while no loop runs starts one; later calls just append to the
+			// running loop's queue.
+			if (!_isLoading)
 			{
 				// Not awaited; the loop keeps running until the queue empties, including pages
 				// queued meanwhile.
@@ -55,12 +57,23 @@ namespace Alleza.UWP.PDFViewerSDK
 
 		private async Task loadPagesAsync()
 		{
+			_isLoading = true;
 			while (_pendingPages.Count > 0)
 			{
 				var pageNumber = _pendingPages[0];
 				
 				// load page
-				var page = await Document.LoadPageAsync(pageNumber);
+				IPage page;
+				try
+				{
+					page = await Document.LoadPageAsync(pageNumber);
+				}
+				catch (Exception)
+				{
+					// A page that fails to load leaves the queue, so the pages after it still load.
+					_pendingPages.Remove(pageNumber);
+					continue;
+				}
 				// The page may have been cancelled while loading; it is then unloaded instead of
 				// reported.
 				if (_pendingPages.Contains(page.PageNumber))
@@ -78,12 +91,17 @@ namespace Alleza.UWP.PDFViewerSDK
 							await unloadPageAsync(page);
 
 					}
+					else
+					{
+						await unloadPageAsync(page);
+					}
 				}
 				else
 				{
 					await unloadPageAsync(page);
 				}
 			}
+			_isLoading = false;
 		}
 	}
 

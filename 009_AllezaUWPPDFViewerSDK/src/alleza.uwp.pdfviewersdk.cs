@@ -156,6 +156,11 @@ namespace Alleza.UWP.PDFViewerSDK {
 			{
 				handler(this, e);
 			}
+			else
+			{
+				// No listener holds the document, so the close goes on at once.
+				e.WaitForClose.Set();
+			}
 		}
 
 		public abstract int PageCount
@@ -381,6 +386,8 @@ namespace Alleza.UWP.PDFViewerSDK {
 			_file = file;
 			// This is true only when the TIFF codec decoded the file, whatever its extension.
 			_isTiff = (sender.DecoderInformation.CodecId == Windows.Graphics.Imaging.BitmapDecoder.TiffDecoderId);
+			// Pages open the file again through _file, so the stream is done with here.
+			fileStream.Dispose();
 			return true;
 		}
 
@@ -456,8 +463,8 @@ namespace Alleza.UWP.PDFViewerSDK {
 
 		/// <summary>
 		/// A Closed listener must call Set on WaitForClose, or this wait never returns and
-		/// CloseAsync never completes. Because it is an AutoResetEvent, one Set releases the wait,
-		/// even when several listeners are attached.
+		/// CloseAsync never completes; with no listener, raiseClosed sets it. Because it is an
+		/// AutoResetEvent, one Set releases the wait, even when several listeners are attached.
 		/// </summary>
 		private void raiseClosedAndWait()
 		{
@@ -478,7 +485,7 @@ namespace Alleza.UWP.PDFViewerSDK {
 			// the objects can be disposed safely. 
 
 			// access the current outstanding pages and unload each one
-			foreach (PDFPage outstandingPage in _outstandingPages)
+			foreach (IPage outstandingPage in _outstandingPages)
 			{
 				await outstandingPage.UnloadAsync(this);
 			}
