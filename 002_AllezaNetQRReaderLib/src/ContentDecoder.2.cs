@@ -99,13 +99,16 @@ namespace Alleza.Net.QRReaderLib
 			// These marks must be written after unmasking, because the unmask loop would otherwise
 			// XOR the NOT_DATA marker.
 			SetFinderPattern();
-			if (m_nVersion > QR_VRESION_M)
-				SetAlignmentPattern();
+			// This also reserves the timing row and column, which version 1, with no alignment
+			// points, has too.
+			SetAlignmentPattern();
 			SetFormatPattern();
 			SetVersionPattern();
 
 			GetCodeWord();
-			CorrectDataBlocks();
+			// A block with more errors than it can correct fails the decode.
+			if (!CorrectDataBlocks())
+				return false;
 			ParseDataCodeWord();
 
 			return true;
@@ -174,6 +177,7 @@ namespace Alleza.Net.QRReaderLib
 
 
 			m_nIndex = 0;
+			m_strData = "";
 
 			// m_nIndex turns -1 once a read would pass the end of the data codewords, which ends
 			// the parse.
@@ -200,22 +204,21 @@ namespace Alleza.Net.QRReaderLib
 						if (nLen < m - 2)
 						{
 							// Digits are packed three to 10 bits, with two to 7 bits and one to 4
-							// bits for the remainder; each digit is followed by a literal "0" when
-							// appended.
+							// bits for the remainder.
 							n = (ushort)GetBitStream(10);
-							str = (n / 100) + "0" + ((n % 100) / 10) + "0" + (n % 10) + "0";
+							str = (n / 100).ToString() + ((n % 100) / 10) + (n % 10);
 							m_strData += str;
 						}
 						else if (nLen == m - 2)
 						{
 							n = (ushort)GetBitStream(7);
-							str = (n / 10) + "0" + (n % 10) + "0";
+							str = (n / 10).ToString() + (n % 10);
 							m_strData += str;
 						}
 						else if (nLen == m - 1)
 						{
 							n = (ushort)GetBitStream(4);
-							str = (n) + "0";
+							str = (n).ToString();
 							m_strData += str;
 						}
 					}
@@ -547,7 +550,7 @@ namespace Alleza.Net.QRReaderLib
 
 			return 0;
 		}
-		public void CorrectDataBlocks()
+		public bool CorrectDataBlocks()
 		{
 			int j, i, nErrorCorrectCode, cnt0 = 0, cnt1 = 0;
 			m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
@@ -575,7 +578,7 @@ namespace Alleza.Net.QRReaderLib
 
 				for (j = 0; j < m_ncDataCodeWord; j++)
 					m_byDataCodeWord[j] = m_byAllCodeWord[j];
-				return;
+				return cnt1 == 0;
 			}
 
 			int[] cap_tmp = new int[m_ncAllCodeWord];
@@ -607,9 +610,9 @@ namespace Alleza.Net.QRReaderLib
 				{
 					for (i = 0; i < maxLength; i++)
 					{
-						// Each block is copied into both bocks and tmpCodeBlock, but only
-						// tmpCodeBlock goes to the decoder, so the data bytes gathered below come
-						// from bocks as read from the grid.
+						// Each block is copied into both bocks and tmpCodeBlock; only
+						// tmpCodeBlock goes to the decoder, and the corrected block is copied
+						// back into bocks, where the data bytes are gathered below.
 						bocks[j, i] = m_byAllCodeWord[i * RSBlockOrder + j];
 						tmpCodeBlock[i] = m_byAllCodeWord[i * RSBlockOrder + j];
 					}
@@ -619,6 +622,8 @@ namespace Alleza.Net.QRReaderLib
 
 					if (nErrorCorrectCode > 0) cnt0 += nErrorCorrectCode;
 					else if (nErrorCorrectCode < 0) cnt1++;
+					for (i = 0; i < maxLength; i++)
+						bocks[j, i] = tmpCodeBlock[i];
 
 				}
 				int cntC = 0;
@@ -680,6 +685,8 @@ namespace Alleza.Net.QRReaderLib
 						nErrorCorrectCode = pRS.decode(tmpCodeBlock, maxLength);
 						if (nErrorCorrectCode > 0) cnt0 += nErrorCorrectCode;
 						else if (nErrorCorrectCode < 0) cnt1++;
+						for (i = 0; i < maxLength; i++)
+							bocks[j, i] = tmpCodeBlock[i];
 
 					}
 					else
@@ -701,6 +708,8 @@ namespace Alleza.Net.QRReaderLib
 
 						if (nErrorCorrectCode > 0) cnt0 += nErrorCorrectCode;
 						else if (nErrorCorrectCode < 0) cnt1++;
+						for (i = 0; i < maxLength1; i++)
+							bocks1[j - group0, i] = tmp1CodeBlock[i];
 
 					}
 				}
@@ -726,6 +735,7 @@ namespace Alleza.Net.QRReaderLib
 
 			for (j = 0; j < m_ncDataCodeWord; j++)
 				m_byDataCodeWord[j] = Convert.ToByte(cap_tmp[j]);
+			return cnt1 == 0;
 		}
 
 	}

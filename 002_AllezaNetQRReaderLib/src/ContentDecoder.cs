@@ -114,10 +114,9 @@ namespace Alleza.Net.QRReaderLib
             //ファインダー作成/配置
             SetFinderPattern();
             //アライメントパターンの配置
-            if (m_nVersion > 1)
-            {
-                SetAlignmentPattern();
-            }
+            // This also reserves the timing row and column, which version 1, with no alignment
+            // points, has too.
+            SetAlignmentPattern();
             //フォーマット情報の作成/配置
             SetFormatPattern();
             //バージョン情報の作成/配置
@@ -125,10 +124,13 @@ namespace Alleza.Net.QRReaderLib
             //コードワードの取得
             GetCodeWord();
             //ブロック単位に分けた誤り訂正
-            CorrectDataBlocks();
+            // A block with more errors than it can correct fails the decode.
+            if (!CorrectDataBlocks())
+            {
+                return false;
+            }
             //データ復号化
             ParseDataCodeWord();
-            // Always returns true. A block that fails correction is not reported here.
             return true;
         }
 
@@ -217,6 +219,7 @@ namespace Alleza.Net.QRReaderLib
             // 27 and up.
             m_nVersionGroup = m_nVersion < 27 ? (m_nVersion < 10 ? 0 : 1) : 2;
             m_nIndex = 0;
+            m_strData = "";
 
             // The loop stops on overrun (m_nIndex -1), on the 4-bit terminator 0, or on an unknown
             // mode. The i bound only caps the number of segments.
@@ -243,19 +246,19 @@ namespace Alleza.Net.QRReaderLib
                             if ((cNum - nPos) >= 3)
                             {
                                 nMode = GetBitStream(10);
-                                LastNum = (nMode / 100).ToString() + "0" + ((nMode % 100) / 10).ToString() + "0" + (nMode % 10).ToString() + "0";
+                                LastNum = (nMode / 100).ToString() + ((nMode % 100) / 10).ToString() + (nMode % 10).ToString();
                                 m_strData += LastNum;
                             }
                             else if ((cNum - nPos) == 2)
                             {
                                 nMode = GetBitStream(7);
-                                num = (nMode / 10).ToString() + "0" + ((nMode % 10) / 1).ToString() + "0";
+                                num = (nMode / 10).ToString() + ((nMode % 10) / 1).ToString();
                                 m_strData += num;
                             }
                             else if ((cNum - nPos) == 1)
                             {
                                 nMode = GetBitStream(4);
-                                str = nMode.ToString() + "0";
+                                str = nMode.ToString();
                                 m_strData += str;
                             }
                             // A short last group pushes nPos past cNum, which ends the loop.
@@ -699,7 +702,7 @@ namespace Alleza.Net.QRReaderLib
         //-------------------------------------
         // コードワードを、ブロック単位に分けた誤り訂正
         //-------------------------------------
-        public void CorrectDataBlocks()
+        public bool CorrectDataBlocks()
         {
             //ブロック数取得
             m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
@@ -736,7 +739,7 @@ namespace Alleza.Net.QRReaderLib
                 {
                     m_byDataCodeWord[i] = m_byAllCodeWord[i];
                 }
-                return;
+                return n == 0;
             }
             /* --------------------------- */
             int[] CodeWord = new int[m_ncAllCodeWord];
@@ -779,6 +782,11 @@ namespace Alleza.Net.QRReaderLib
                         else if (retval < 0)
                         {
                             n++;
+                        }
+                        // The data is taken from d, so the corrected block goes back there.
+                        for (j = 0; j < nBlockSize1; j++)
+                        {
+                            d[i, j] = b[j];
                         }
 
                     }
@@ -845,6 +853,10 @@ namespace Alleza.Net.QRReaderLib
                             {
                                 n++;
                             }
+                            for (j = 0; j < nBlockSize1; j++)
+                            {
+                                d1[i, j] = b[j];
+                            }
                         }
                         else
                         {
@@ -868,6 +880,10 @@ namespace Alleza.Net.QRReaderLib
                             else if (retval < 0)
                             {
                                 n++;
+                            }
+                            for (j = 0; j < nBlockSize2; j++)
+                            {
+                                d2[i - numBlock1, j] = b1[j];
                             }
                         }
                     }
@@ -898,7 +914,7 @@ namespace Alleza.Net.QRReaderLib
             {
                 m_byDataCodeWord[i] = Convert.ToByte(CodeWord[i]);
             }
-            return;
+            return n == 0;
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace Alleza.Net.QRReaderLib
 {
     /// <summary>
-    /// The constructor sets only the y of originPoint, but getPosition returns its x.
+    /// originPoint is the region's start: nX1 on row TheY. getPosition returns its x.
     /// </summary>
     public class CuttingRegion
     {
@@ -13,6 +13,7 @@ namespace Alleza.Net.QRReaderLib
         public CuttingRegion(int TheY, int theState, int theX1, int theX2)
         {
             originPoint.y = TheY;
+            originPoint.x = theX1;
             nState = theState;
             nX1 = theX1;
             nX2 = theX2;
