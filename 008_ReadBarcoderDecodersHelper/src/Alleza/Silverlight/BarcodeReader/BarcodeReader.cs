@@ -151,7 +151,6 @@ namespace Alleza.Silverlight.BarcodeReader
             // to average them.
             int y2 = ((endheight - startheight) / 2) - 1;
             int y1 = (y2 + 4) > (endheight - startheight) ? ((endheight - startheight) / 2) : (y2 + 4);
-            int k = 0;
             for (int j = y2; j < y1; j++)
             {
                 for (int i = 0; i < width; i++)
@@ -166,7 +165,6 @@ namespace Alleza.Silverlight.BarcodeReader
 
                     arrColor[i] = arrColor[i] + fAve;
                 }
-                k++;
             }
             for (int l = 0; l < width; l++)
             {
