@@ -20,10 +20,7 @@ namespace Alleza.Tests
             BarcodeReader reader = new BarcodeReader();
             reader.SetKey(nKey);
             int nCount = reader.ReadImage(bitmap, x, y, nRegionHeight, nRegionWidth, nRegionHeight / 5);
-            List<Tuple<string, string, int>> entries = new List<Tuple<string, string, int>>();
-            for (int i = 0; i <= nCount; i++)
-                entries.Add(Tuple.Create(reader.GetBarCodeType(i), reader.GetBarCodeValue(i), reader.GetBarCodeScore(i)));
-            return entries;
+            return Entries(reader, nCount);
         }
 
         [Fact]

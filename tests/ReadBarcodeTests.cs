@@ -20,10 +20,7 @@ namespace Alleza.Tests
                     bitmap.SetPixel(i, j, Color.FromArgb(pixels[j * nWidth + i]));
             ReadBarcode reader = new ReadBarcode();
             int nCount = DemoNotice.PressOk(() => reader.ReadImage(bitmap, x, y, nRegionHeight, nRegionWidth, 5));
-            List<Tuple<string, string, int>> entries = new List<Tuple<string, string, int>>();
-            for (int i = 0; i <= nCount; i++)
-                entries.Add(Tuple.Create(reader.GetBarCodeType(i), reader.GetBarCodeValue(i), reader.GetBarCodeScore(i)));
-            return entries;
+            return Entries(reader, nCount);
         }
 
         [Fact]

@@ -28,6 +28,17 @@ namespace Alleza.Tests
             return Read(pixels, nWidth, 100, 0, 0, 100, nWidth);
         }
 
+        /// <summary>
+        /// What the reader's getters give for each of the nCount entries, then one past the last.
+        /// </summary>
+        protected static List<Tuple<string, string, int>> Entries(dynamic reader, int nCount)
+        {
+            List<Tuple<string, string, int>> entries = new List<Tuple<string, string, int>>();
+            for (int i = 0; i <= nCount; i++)
+                entries.Add(Tuple.Create((string)reader.GetBarCodeType(i), (string)reader.GetBarCodeValue(i), (int)reader.GetBarCodeScore(i)));
+            return entries;
+        }
+
         void AssertRead(string strType, string strValue, string strModules)
         {
             // Every band sees the barcode, and it still makes one entry.
