@@ -89,7 +89,7 @@ namespace Alleza.Net.Read1DBarcode
 
         }
 
-        //3.扫描每行的条码
+        //扫描每行的条码
         public string ImageScanner(Bitmap wb, int startheight, int endheight)
         {
             string strRows = "";
@@ -111,9 +111,9 @@ namespace Alleza.Net.Read1DBarcode
 
             }
 
-            CBarcodeScanner1 BarCodeDecoder = new CBarcodeScanner1(); ;
-            BarCodeDecoder.dThreshold = dThreshold;
-            strRows = BarCodeDecoder.Scanner(histogram, nWidth);
+            CBarcodeScanner1 BarCodeScanner = new CBarcodeScanner1();
+            BarCodeScanner.dThreshold = dThreshold;
+            strRows = BarCodeScanner.Scanner(histogram, nWidth);
 
             // nListPos always equals bc, so the write-back replaces the same entry. BarcodesInfo
             // is a struct, which makes the write-back necessary because bcinfo is a copy.
@@ -133,7 +133,7 @@ namespace Alleza.Net.Read1DBarcode
                     // A stored hit is marked decoded when at most 20% of its x1..x2 span is dark
                     // in this band. For a 50-column span, 10 dark columns or fewer qualify. Marked
                     // entries are then skipped by the duplicate check in DecodeBC.
-                    if (l <= (double)temp.Length * 0.2) //定位
+                    if (l <= temp.Length * 0.2) //定位
                     {
                         bcinfo.bDecoded = true;
                         BCInfoList[nListPos] = bcinfo;
@@ -158,12 +158,9 @@ namespace Alleza.Net.Read1DBarcode
         public void VerticalHistogram(Bitmap wb, int startheight, int endheight, float[] histogram)
         {
             int defWidth = wb.Width;
-            int defHeight = wb.Height;
             float[] sum = new float[defWidth];
             float Max = 0;
             float Min = 255;
-            uint width = (uint)defWidth;
-            uint height = (uint)defHeight;
             int i, j;
             int xx;
             float gray;
@@ -179,21 +176,20 @@ namespace Alleza.Net.Read1DBarcode
             int jj = 0;
             for (j = starth; j < endh; ++j)
             {
-                for (i = 0; i < (int)width; ++i)
+                for (i = 0; i < defWidth; ++i)
                 {
 
                     Color Pixel = wb.GetPixel(i, j);
-                    uint R = Convert.ToUInt32(Pixel.R);
-                    uint G = Convert.ToUInt32(Pixel.G);
-                    uint B = Convert.ToUInt32(Pixel.B);
+                    uint R = Pixel.R;
+                    uint G = Pixel.G;
+                    uint B = Pixel.B;
                     gray = (float)(R + G + B) / 3;
                     sum[i] = sum[i] + gray;
                 }
                 ++jj;
             }
-            for (xx = 0; xx < (int)width; ++xx)
+            for (xx = 0; xx < defWidth; ++xx)
             {
-                histogram[xx] = 0;
                 // Divides by a fixed 4 whatever the row count jj, so bands too short for 4 sampled
                 // rows give a lower average.
                 histogram[xx] = sum[xx] / 4;
@@ -218,11 +214,11 @@ namespace Alleza.Net.Read1DBarcode
                 if (temp == -1) return;
                 string strTemp = strData.SubstringEx(0, temp).SubstringEx(nStart);
                 string strResult = strTemp.SubstringEx(0, strTemp.IndexOf('\r'));
-                string strTEMP1 = strTemp.SubstringEx(strTemp.IndexOf('\r') + 1, 10);
+                string strPosXY = strTemp.SubstringEx(strTemp.IndexOf('\r') + 1, 10);
                 // Convert.ToInt32 throws FormatException if the 5 characters are not digits.
-                int nAPos = Convert.ToInt32(strTEMP1.SubstringEx(0, 5));
-                int nAPos1 = Convert.ToInt32(strTEMP1.SubstringEx(5, 5));
-                DecodeBC(strResult, nAPos, nAPos1);
+                int nPosX = Convert.ToInt32(strPosXY.SubstringEx(0, 5));
+                int nPosX1 = Convert.ToInt32(strPosXY.SubstringEx(5, 5));
+                DecodeBC(strResult, nPosX, nPosX1);
                 nStart = temp + 1;
             }
         }
@@ -298,16 +294,16 @@ namespace Alleza.Net.Read1DBarcode
             // is 100 - 20 = 80. Anything under 60 is rejected.
             if (strResult.Length >= 2)
             {
-                int nScore,nActaulLen = 0;
+                int nScore,nUnreadCount = 0;
                 for (int i = 0; i < strResult.Length; i++)
                 {
                     if (strResult.SubstringEx(i,1) == "?")
-                        nActaulLen++;
+                        nUnreadCount++;
                 }
                 if (strResult.IndexOf("?") == -1)
                     nScore = 100;
                 else
-                nScore = 100 - Convert.ToInt32(Convert.ToDouble(nActaulLen) / Convert.ToDouble(strResult.Length) * 100);
+                nScore = 100 - Convert.ToInt32(Convert.ToDouble(nUnreadCount) / Convert.ToDouble(strResult.Length) * 100);
                 if (nScore < 60) return "";
                 //去重
                 bool bAdd = true;
@@ -347,9 +343,7 @@ namespace Alleza.Net.Read1DBarcode
                     bcInfo.x2 = nPosX1;
                     bcInfo.bDecoded = false;
                     bcInfo.nRotation = nRotation;
-                    {
-                        BCInfoList.Add(bcInfo);
-                    }
+                    BCInfoList.Add(bcInfo);
                 }
 
 
@@ -358,17 +352,15 @@ namespace Alleza.Net.Read1DBarcode
             return strResult;
         }
 
-        //5.补充--截取图像部分
+        //截取图像部分
         public int ReadImage(Bitmap wb, int x, int y, int nHeight, int nWidth, int nScans)
         {
             Bitmap wbRect = CropImage(wb, x, y, nWidth, nHeight);
-            int nCount = 0;
             Read(wbRect, nScans);
             // Returns the total number of stored entries, including those from earlier calls.
-            nCount = BCInfoList.Count; //统计1位条码的数量
-            return nCount;
+            return BCInfoList.Count; //统计1位条码的数量
         }
-        //5.1 补充--截取图像部分,被5调用
+        //截取图像部分,被ReadImage调用
         private Bitmap CropImage(Bitmap Source, int XOffset, int YOffset, int Width, int Height)
         {
             Bitmap Result = new Bitmap(Width, Height);
@@ -380,11 +372,11 @@ namespace Alleza.Net.Read1DBarcode
             return Result;
         }
 
-        //6.继续添加如果检测出来了多个条码，读取条码的标识
+        //检测出来了多个条码时，读取条码的标识
         public string GetBarCodeType(int nIndex)
         {
-            // Negative indexes are not rejected and would throw from the list indexer. The loop
-            // ends with bcThis = BCInfoList[nIndex].
+            // A negative index skips the loop and returns the default struct's type, null. The
+            // loop ends with bcThis = BCInfoList[nIndex].
             if (nIndex > (BCInfoList.Count - 1))
                 return "";
             BarcodesInfo bcThis = new BarcodesInfo();
@@ -394,7 +386,6 @@ namespace Alleza.Net.Read1DBarcode
             }
             return bcThis.strType;
         }
-        //6.1
         public string GetBarCodeValue(int nIndex)
         {
             if (nIndex > (BCInfoList.Count - 1))
@@ -406,7 +397,6 @@ namespace Alleza.Net.Read1DBarcode
             }
             return bcThis.strResult;
         }
-        //6.2
         public int GetBarCodeScore(int nIndex)
         {
             if (nIndex > (BCInfoList.Count - 1))
