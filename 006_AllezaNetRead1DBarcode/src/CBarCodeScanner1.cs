@@ -16,18 +16,18 @@ namespace Alleza.Net.Read1DBarcode
         {
             string strRes = "";
 
-            string strTmp = "";
+            string strLine = "";
             for (int i = 0; i < Length; i++)
             {
                 // Values at or below the threshold count as dark ('x'); the rest count as light
                 // ('y').
                 if (histogram[i] <= dThreshold)
                 {
-                    strTmp = strTmp + "x";
+                    strLine = strLine + "x";
                 }
                 else
                 {
-                    strTmp = strTmp + "y";
+                    strLine = strLine + "y";
                 }
             }
 
@@ -41,7 +41,7 @@ namespace Alleza.Net.Read1DBarcode
                 int endPos = -1;
                 bool bLast = false;
 
-                GetSmallBarSpace(strTmp);
+                GetSmallBarSpace(strLine);
                 // GetSmallBarSpace leaves 1000 when no run of that kind is found, so above 100
                 // means the line has no bars or no spaces.
                 if (nSmallBar > 100 || nSmallSpace > 100)
@@ -57,10 +57,10 @@ namespace Alleza.Net.Read1DBarcode
                         strBlank = strBlank + "y";
                     }
                 }
-                if (strTmp == "") break;
+                if (strLine == "") break;
                 // Padding with four 'y' on each side plus a quiet zone guarantees that a leading
                 // or trailing bar can match.
-                string strBin = "yyyy" + strBlank + strTmp + strBlank + "yyyy";
+                string strBin = "yyyy" + strBlank + strLine + strBlank + "yyyy";
                 while (bLast == false)
                 {
                     startPos = strBin.IndexOf((strBlank + "x"), endPos + 1);

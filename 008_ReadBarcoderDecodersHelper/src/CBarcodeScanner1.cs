@@ -14,26 +14,26 @@ namespace ReadBarcoderDecoders.Helper
 		public string Scanner(float[] histogram, int Length)
 		{
 			string strResult = "";
-			string av = "";
+			string strLine = "";
 
 			for (int i = 0; i < Length; i++)
 			{
 				// A value at or below the threshold is dark (x, a bar). Anything above it is light
 				// (y, a space).
 				if (histogram[i] <= dThreshold)
-					av = av + "x";
+					strLine = strLine + "x";
 				else
-					av += "y";
+					strLine += "y";
 			}
 
 			// Tries width rates from 0.9 to 3 in steps of 0.1, rounded so that the last is exactly
 			// 3, so the same strip can yield several candidates.
-			for (float n = 0.9f; n <= 3; n = (float)Math.Round(n + 0.1f, 1))
+			for (float rate = 0.9f; rate <= 3; rate = (float)Math.Round(rate + 0.1f, 1))
 			{
-				string ss = "";
+				string strBlank = "";
 				int start = -1, end = -1;
 				bool ends = false;
-				GetSmallBarSpace(av);
+				GetSmallBarSpace(strLine);
 
 				// A value above 100 means no run was found, because GetSmallBarSpace starts from
 				// 1000.
@@ -42,26 +42,26 @@ namespace ReadBarcoderDecoders.Helper
 
 				if (Convert.ToBoolean(nSmallSpace))
 					for (int i = 0; i < nSmallSpace * 10; i++)
-						ss = ss + "y";
+						strBlank = strBlank + "y";
 
-				if (av == "")
+				if (strLine == "")
 					continue;
 				// The quiet-zone marker is 10 times the smallest space. The padding lets a barcode
 				// touching the edges still be bounded.
-				string _av = "yyyy" + ss + av + ss + "yyyy";
+				string strBin = "yyyy" + strBlank + strLine + strBlank + "yyyy";
 
 				while (!ends)
 				{
-					start = _av.IndexOf(ss + "x", end + 1);
+					start = strBin.IndexOf(strBlank + "x", end + 1);
 					if (start == -1)
-						start = _av.IndexOf("x", end + 5);
+						start = strBin.IndexOf("x", end + 5);
 					if (start == -1)
 						break;
 
-					end = _av.IndexOf("x" + ss, start + 10);
+					end = strBin.IndexOf("x" + strBlank, start + 10);
 					if (end == -1)
 					{
-						end = _av.LastIndexOf('x');
+						end = strBin.LastIndexOf('x');
 						ends = true;
 					}
 					if (start == -1 || end == -1 || end <= start)
@@ -69,21 +69,21 @@ namespace ReadBarcoderDecoders.Helper
 
 					// 8 extra characters past the last bar are kept so that the closing space run
 					// is measured.
-					string strBCBin = _av.SubstringEx(start).SubstringEx(0, end - start + 8);
+					string strBCBin = strBin.SubstringEx(start).SubstringEx(0, end - start + 8);
 					GetSmallBarSpace(strBCBin);
 
 					if (nSmallBar > 100 || nSmallSpace > 100)
 						return strResult;
 
-					string strRate = ParseBin(strBCBin, nSmallBar, nSmallSpace, n);
-					strBCBin = strRate.SubstringEx(strRate.IndexOf('1', 0));
+					string strBits = ParseBin(strBCBin, nSmallBar, nSmallSpace, rate);
+					strBCBin = strBits.SubstringEx(strBits.IndexOf('1', 0));
 					strBCBin = strBCBin.SubstringEx(0, strBCBin.LastIndexOf('1') + 1);
 					// Candidates shorter than 30 bits after trimming to the outer 1s are
 					// discarded.
 					if (strBCBin.Length >= 30)
 					{
-						string ff = string.Format("{0:00000}{1:00000}", start, end);
-						strResult = strResult + strBCBin + "\r" + ff + "\n";
+						string strPos = string.Format("{0:00000}{1:00000}", start, end);
+						strResult = strResult + strBCBin + "\r" + strPos + "\n";
 					}
 				}
 			}

@@ -97,40 +97,40 @@ namespace Alleza.Silverlight.BarcodeReader
 
             VerticalHistogram(wb, startheight, endheight, histogram);
             string strBin = "";
-            int w1;
+            int i;
             //Binarizing the histogram with the threshold value
-            for (w1 = 0; w1 < w; w1++)
+            for (i = 0; i < w; i++)
             {
-                if (histogram[w1] <= dThreshold)
+                if (histogram[i] <= dThreshold)
                     strBin = strBin + "x";
                 else
                     strBin = strBin + "y";
             }
-            CBarcodeScanner1 o = new ReadBarcoderDecoders.Helper.CBarcodeScanner1();
-            o.dThreshold = dThreshold;
-            strResult = o.Scanner(histogram, w);
+            CBarcodeScanner1 scanner = new CBarcodeScanner1();
+            scanner.dThreshold = dThreshold;
+            strResult = scanner.Scanner(histogram, w);
 
-            int i3 = 0;
-            // i3 always equals j2, so the write goes back to the same entry.
-            for (int j2 = 0; j2 < BCInfoList.Count; j2++)
+            int nListPos = 0;
+            // nListPos always equals j, so the write goes back to the same entry.
+            for (int j = 0; j < BCInfoList.Count; j++)
             {
-                BarcodesInfo k = BCInfoList[j2];
-                if (!k.bDecoded)
+                BarcodesInfo bcinfo = BCInfoList[j];
+                if (!bcinfo.bDecoded)
                 {
-                    string tmp = strBin.SubstringEx(k.x1, k.x2 - k.x1);
+                    string tmp = strBin.SubstringEx(bcinfo.x1, bcinfo.x2 - bcinfo.x1);
                     int m = 0;
-                    for (int k1 = 0; k1 < k.x2 - k.x1; k1++)
-                        if (tmp.SubstringEx(k1, 1) == "x")
+                    for (int k = 0; k < bcinfo.x2 - bcinfo.x1; k++)
+                        if (tmp.SubstringEx(k, 1) == "x")
                             m++;
                     // If at most 20% of the stored region is dark in this strip, the entry is
                     // marked. Marked entries are no longer merged by DecodeBC.
                     if (m <= tmp.Length * 0.2)
                     {
-                        k.bDecoded = true;
-                        BCInfoList[i3] = k;
+                        bcinfo.bDecoded = true;
+                        BCInfoList[nListPos] = bcinfo;
                     }
                 }
-                i3++;
+                nListPos++;
             }
 
             if (strResult != "")
@@ -149,9 +149,9 @@ namespace Alleza.Silverlight.BarcodeReader
 
             // Uses up to 4 rows around the middle of the strip. The histogram later divides by 4
             // to average them.
-            int y2 = ((endheight - startheight) / 2) - 1;
-            int y1 = (y2 + 4) > (endheight - startheight) ? ((endheight - startheight) / 2) : (y2 + 4);
-            for (int j = y2; j < y1; j++)
+            int nStartRow = ((endheight - startheight) / 2) - 1;
+            int nEndRow = (nStartRow + 4) > (endheight - startheight) ? ((endheight - startheight) / 2) : (nStartRow + 4);
+            for (int j = nStartRow; j < nEndRow; j++)
             {
                 for (int i = 0; i < width; i++)
                 {
@@ -168,7 +168,6 @@ namespace Alleza.Silverlight.BarcodeReader
             }
             for (int l = 0; l < width; l++)
             {
-                histogram[l] = 0;
                 histogram[l] = arrColor[l] / 4;
                 //Assigning max and min values for threshold
                 if (histogram[l] > fMax)
@@ -209,51 +208,51 @@ namespace Alleza.Silverlight.BarcodeReader
                 return "";
             string strResult = "";
             string strType = "";
-            CBarcodeType t = new CBarcodeType();
+            CBarcodeType BCType = new CBarcodeType();
 
-            switch ((BarcodeTypes)t.CheckType(strBCBin))
+            switch ((BarcodeTypes)BCType.CheckType(strBCBin))
             {
 
                 case BarcodeTypes.eBCTYPE_CODE39:
                     {
-                        CCode39Decoder o = new CCode39Decoder(); strResult = o.Decode(strBCBin); strType = "Code39"; break;
+                        CCode39Decoder decoder = new CCode39Decoder(); strResult = decoder.Decode(strBCBin); strType = "Code39"; break;
                     }
                 case BarcodeTypes.eBCTYPE_CODABAR:
                     {
-                        CCodaBarDecoder o = new CCodaBarDecoder(); strResult = o.Decode(strBCBin); strType = "Codabar"; break;
+                        CCodaBarDecoder decoder = new CCodaBarDecoder(); strResult = decoder.Decode(strBCBin); strType = "Codabar"; break;
                     }
                 case BarcodeTypes.eBCTYPE_CODE11:
                     {
-                        CCode11Decoder o = new CCode11Decoder(); strResult = o.Decode(strBCBin); strType = "Code11"; break;
+                        CCode11Decoder decoder = new CCode11Decoder(); strResult = decoder.Decode(strBCBin); strType = "Code11"; break;
                     }
 
                 case BarcodeTypes.eBCTYPE_CODE128:
                     {
                         // Code 128 needs InitValue before Decode.
-                        CCode128Decoder o = new CCode128Decoder(); o.InitValue(); strResult = o.Decode(strBCBin); strType = "Code128"; break;
+                        CCode128Decoder decoder = new CCode128Decoder(); decoder.InitValue(); strResult = decoder.Decode(strBCBin); strType = "Code128"; break;
                     }
 
                 case BarcodeTypes.eBCTYPE_EAN:
                     {
-                        CEanUpcaDecoder o = new CEanUpcaDecoder(); strResult = o.Decode(strBCBin); strType = o.strType; break;
+                        CEanUpcaDecoder decoder = new CEanUpcaDecoder(); strResult = decoder.Decode(strBCBin); strType = decoder.strType; break;
                     }
                 case BarcodeTypes.eBCTYPE_INT25:
                     {
-                        CCode25IntDecoder o = new CCode25IntDecoder(); strResult = o.Decode(strBCBin); strType = "Interleaved25"; break;
+                        CCode25IntDecoder decoder = new CCode25IntDecoder(); strResult = decoder.Decode(strBCBin); strType = "Interleaved25"; break;
                     }
                 case BarcodeTypes.eBCTYPE_IND25:
                     {
-                        CCode25IndDecoder o = new CCode25IndDecoder(); strResult = o.Decode(strBCBin); strType = "Industrial25"; break;
+                        CCode25IndDecoder decoder = new CCode25IndDecoder(); strResult = decoder.Decode(strBCBin); strType = "Industrial25"; break;
                     }
 
                 case BarcodeTypes.eBCTYPE_MATRIX25:
                     {
-                        CMatrix25Decoder o = new CMatrix25Decoder(); strResult = o.Decode(strBCBin); strType = "Matrix25"; break;
+                        CMatrix25Decoder decoder = new CMatrix25Decoder(); strResult = decoder.Decode(strBCBin); strType = "Matrix25"; break;
                     }
 
                 case BarcodeTypes.eBCTYPE_UPCE:
                     {
-                        CUpceDecoder o = new CUpceDecoder(); strResult = o.Decode(strBCBin); strType = "UPC-E"; break;
+                        CUpceDecoder decoder = new CUpceDecoder(); strResult = decoder.Decode(strBCBin); strType = "UPC-E"; break;
                     }
                 case BarcodeTypes.eBCTYPE_UNKNOWN: strResult = ""; break;
             }
@@ -277,17 +276,17 @@ namespace Alleza.Silverlight.BarcodeReader
                 int k = 0;
                 for (int j = 0; j < BCInfoList.Count; j++)
                 {
-                    BarcodesInfo o = BCInfoList[j];
+                    BarcodesInfo bcinfo = BCInfoList[j];
                     // A result within 10 pixels at both ends, with the same type and rotation,
                     // counts as the same barcode. A higher score replaces the old entry and a
                     // lower or equal one is dropped.
-                    if (Math.Abs(o.x1 - nPosX) <= 10 &&
-                        Math.Abs(o.x2 - nPosX1) <= 10 &&
-                        o.strType == strType &&
-                        !o.bDecoded &&
-                        o.nRotation == nRotation)
+                    if (Math.Abs(bcinfo.x1 - nPosX) <= 10 &&
+                        Math.Abs(bcinfo.x2 - nPosX1) <= 10 &&
+                        bcinfo.strType == strType &&
+                        !bcinfo.bDecoded &&
+                        bcinfo.nRotation == nRotation)
                     {
-                        if (o.nScore < nScore)
+                        if (bcinfo.nScore < nScore)
                         {
                             // k equals j here, so the matched entry is removed before the new one
                             // is added.
@@ -304,16 +303,16 @@ namespace Alleza.Silverlight.BarcodeReader
                 }
                 if (isNewBarcode)
                 {
-                    BarcodesInfo o;
-                    o.strResult = strResult;
-                    o.strType = strType;
-                    o.strBCData = strBCBin;
-                    o.nScore = nScore;
-                    o.x1 = nPosX;
-                    o.x2 = nPosX1;
-                    o.bDecoded = false;
-                    o.nRotation = nRotation;
-                    BCInfoList.Add(o);
+                    BarcodesInfo bcInfo;
+                    bcInfo.strResult = strResult;
+                    bcInfo.strType = strType;
+                    bcInfo.strBCData = strBCBin;
+                    bcInfo.nScore = nScore;
+                    bcInfo.x1 = nPosX;
+                    bcInfo.x2 = nPosX1;
+                    bcInfo.bDecoded = false;
+                    bcInfo.nRotation = nRotation;
+                    BCInfoList.Add(bcInfo);
                 }
 
             }
@@ -321,12 +320,10 @@ namespace Alleza.Silverlight.BarcodeReader
         }
         public int ReadImage(WriteableBitmap wb, int x, int y, int nHeight, int nWidth, int nScans)
         {
-            WriteableBitmap wbtmp = CropImage(wb, x, y, nWidth, nHeight);
-            wbtmp.Invalidate();
-            int n = 0;
-            Read(wbtmp, nScans);
-            n = BCInfoList.Count;
-            return n;
+            WriteableBitmap wbCrop = CropImage(wb, x, y, nWidth, nHeight);
+            wbCrop.Invalidate();
+            Read(wbCrop, nScans);
+            return BCInfoList.Count;
         }
 
         private WriteableBitmap CropImage(WriteableBitmap Source, int XOffset, int YOffset, int Width, int Height)
@@ -337,9 +334,9 @@ namespace Alleza.Silverlight.BarcodeReader
             {
                 // Source rows are w pixels wide. The offset walks the source one row per output
                 // row.
-                int i1 = XOffset + ((YOffset + y) * w);
-                int i2 = y * Width;
-                Array.Copy(Source.Pixels, i1, ret.Pixels, i2, Width);
+                int nSourceIndex = XOffset + ((YOffset + y) * w);
+                int nResultIndex = y * Width;
+                Array.Copy(Source.Pixels, nSourceIndex, ret.Pixels, nResultIndex, Width);
             }
             return ret;
         }
