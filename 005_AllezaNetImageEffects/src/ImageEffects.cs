@@ -91,7 +91,7 @@ public class ImageEffects
 		int r=0,g=0,b=0;
 		int Sum=0;
 		int weight;
-		int i,j,l;
+		int i,j;
 		// Half-width of the window. Example: nSize 3 gives 1, so offsets run from -1 to +1.
 		int nStart=(nSize-1)/2;
 		
@@ -139,17 +139,17 @@ public class ImageEffects
 	/// </summary>
 	private int  GetDelta(int x, int y,int nSize)
 	{
-		int r, g, b;
+		int i, j;
 		int maxR = 0, maxG = 0, maxB = 0;
 		int minR = 0xff, minG = 0xff, minB = 0xff;
-		for (r = x - nSize; r <= x + nSize; r++)
+		for (i = x - nSize; i <= x + nSize; i++)
 		{
-			for (g = y - nSize; g <= y + nSize; g++)
+			for (j = y - nSize; j <= y + nSize; j++)
 			{
 				int subR;
 				int subG;
 				int subB;
-				Color thatColor = GetPixel(r, g);
+				Color thatColor = GetPixel(i, j);
 				subB = thatColor.B;
 				subG = thatColor.G;
 				subR = thatColor.R;
@@ -170,7 +170,7 @@ public class ImageEffects
 	/// Sorts the first nSize entries ascending. It restarts the scan after every single swap, so it
 	/// is quadratic or worse, but it always ends sorted.
 	/// </summary>
-	private void QuickSort(ref int[] p,int nSize)
+	private void Sort(ref int[] p,int nSize)
 	{
 		bool sorted;
 		do
@@ -187,7 +187,7 @@ public class ImageEffects
 					break;
 				}
 			}
-		} while (!(sorted));
+		} while (!sorted);
 	}
 	/// <summary>
 	/// Copies at most r.Length items, so a size larger than the arrays copies them whole instead of
@@ -258,7 +258,6 @@ public class ImageEffects
 						int B=color.B;
 						int G=color.G;
 						int R=color.R;
-						byte A=color.A;
 						r[n]= (int)(R - avgR);
 						if (r[n] < 0) r[n] = -r[n];
 
@@ -408,7 +407,7 @@ public class ImageEffects
 	{
 		Color coloresult,color1,color2;
 		int red,green,blue;
-		int Voffset,Hoffset,nSize;
+		int Voffset,Hoffset;
 
 		if (Direction == 0) //"North"
 		{
@@ -449,7 +448,6 @@ public class ImageEffects
 			{
 				int B1,G1,R1;
 				int B2,G2,R2;
-				int btmp,gtmp,rtmp;
 				color1 =GetPixel(x, y);
 				color2 =GetPixel(x + Hoffset, y + Voffset);
 		 
@@ -704,11 +702,8 @@ public class ImageEffects
 		int nMedianIndex = nMedianSize / 2;
 		int nIndex = 0;
 		int i;
-		int j;
 		int l;
 		int m;
-		int g;
-		int r;
 		int k;
 		
 		int[] aRvalues = new int[nMedianSize];
@@ -737,9 +732,9 @@ public class ImageEffects
 							int B=color.B;
 							int G=color.G;
 							int R=color.R;
-							aRvalues[m * nMsize + l] = (int)R;
-							aGvalues[m * nMsize + l] = (int)G;
-							aBvalues[m * nMsize + l] = (int)B;
+							aRvalues[m * nMsize + l] = R;
+							aGvalues[m * nMsize + l] = G;
+							aBvalues[m * nMsize + l] = B;
 						}
 					}
 					nIndex = 0;
@@ -767,9 +762,9 @@ public class ImageEffects
 				memcpy(aGvalues, ref aSortedGvalues, nTotalBytesOfRow);
 				memcpy(aBvalues, ref aSortedBvalues, nTotalBytesOfRow);
 
-				QuickSort(ref aSortedRvalues, nMedianSize);
-				QuickSort(ref aSortedGvalues, nMedianSize);
-				QuickSort(ref aSortedBvalues, nMedianSize);
+				Sort(ref aSortedRvalues, nMedianSize);
+				Sort(ref aSortedGvalues, nMedianSize);
+				Sort(ref aSortedBvalues, nMedianSize);
 
 				byte red=Convert.ToByte(aSortedRvalues[nMedianIndex]);
 				byte green=Convert.ToByte(aSortedGvalues[nMedianIndex]);
@@ -846,7 +841,6 @@ public class ImageEffects
 			{
 				byte R, G, B;
 				Color color = GetPixel(x, y);
-				byte A=color.A;
 				R=color.R;
 				G=color.G;
 				B=color.B;
@@ -880,10 +874,10 @@ public class ImageEffects
 		int k;
 		// i splits the ramp. Example: (255, 0, 0) gives i = 85.
 		int i = (R + G + B) / 3;
-		int l = 1 * 256 - i;
+		int l = 256 - i;
 		if (i > 0)
 		{
-			double f = (double)1 / i;
+			double f = 1.0 / i;
 			for (j = 0; j <= i; ++j){
 				double d = f * j;
 				rTable[j] = (int)(R * d);
@@ -895,7 +889,7 @@ public class ImageEffects
 		// becomes white.
 		if (l > 0)
 		{
-			double f = (double)1 / l;
+			double f = 1.0 / l;
 			for (j = i; j < 256; ++j)
 			{
 				double d = f * (j - i);
@@ -1079,7 +1073,7 @@ public class ImageEffects
 	/// </summary>
 	public static string[] GetEmboss()
 	{
-		string[] directon ={"North" ,
+		string[] names ={"North" ,
 						"North-East" ,
 						"East" ,
                         "South-East" ,
@@ -1087,25 +1081,25 @@ public class ImageEffects
 						"South-West" ,
 						"West" ,
 						"North-West"};
-		return directon;
+		return names;
 	}
 	/// <summary>
 	/// Order matches the nType codes used by Mosaic.
 	/// </summary>
 	public static string[] GetMosaic()
 	{
-		string[] directon ={"normal" ,
+		string[] names ={"normal" ,
 						"soft" };
-		return directon;
+		return names;
 	}
 	/// <summary>
 	/// Order matches the nType codes used by Noise.
 	/// </summary>
 	public static string[] GetNoise()
 	{
-		string[] directon ={"grayscale noise" ,
+		string[] names ={"grayscale noise" ,
 						"color noise"};
-		return directon;
+		return names;
 	}
 	private int X1,Y1,nwidth,nheight;
 	private  Bitmap chooseBitmap;

@@ -95,7 +95,7 @@ public class ImageEffects
 		int r=0,g=0,b=0;
 		int Sum=0;
 		int weight;
-		int i,j,l;
+		int i,j;
 		// Half-width of the window. Example: nSize 3 gives 1, so offsets run from -1 to +1.
 		int nStart=(nSize-1)/2;
 		
@@ -143,17 +143,17 @@ public class ImageEffects
 	/// </summary>
 	private int  GetDelta(int x, int y,int nSize)
 	{
-		int r, g, b;
+		int i, j;
 		int maxR = 0, maxG = 0, maxB = 0;
 		int minR = 0xff, minG = 0xff, minB = 0xff;
-		for (r = x - nSize; r <= x + nSize; r++)
+		for (i = x - nSize; i <= x + nSize; i++)
 		{
-			for (g = y - nSize; g <= y + nSize; g++)
+			for (j = y - nSize; j <= y + nSize; j++)
 			{
 				int subR;
 				int subG;
 				int subB;
-				Color thatColor = GetPixel(r, g);
+				Color thatColor = GetPixel(i, j);
 				subB = thatColor.B;
 				subG = thatColor.G;
 				subR = thatColor.R;
@@ -174,7 +174,7 @@ public class ImageEffects
 	/// Sorts the first nSize entries ascending. It restarts the scan after every single swap, so it
 	/// is quadratic or worse, but it always ends sorted.
 	/// </summary>
-	private void QuickSort(ref int[] p,int nSize)
+	private void Sort(ref int[] p,int nSize)
 	{
 		bool sorted;
 		do
@@ -191,7 +191,7 @@ public class ImageEffects
 					break;
 				}
 			}
-		} while (!(sorted));
+		} while (!sorted);
 	}
 	/// <summary>
 	/// Copies at most r.Length items, so a size larger than the arrays copies them whole instead of
@@ -262,7 +262,6 @@ public class ImageEffects
 						int B=color.B;
 						int G=color.G;
 						int R=color.R;
-						byte A=color.A;
 						r[n]= (int)(R - avgR);
 						if (r[n] < 0) r[n] = -r[n];
 
@@ -409,7 +408,7 @@ public class ImageEffects
 	{
 		Color coloresult,color1,color2;
 		int red,green,blue;
-		int Voffset,Hoffset,nSize;
+		int Voffset,Hoffset;
 
 		if (Direction == 0) //"North"
 		{
@@ -450,7 +449,6 @@ public class ImageEffects
 			{
 				int B1,G1,R1;
 				int B2,G2,R2;
-				int btmp,gtmp,rtmp;
 				color1 =GetPixel(x, y);
 				color2 =GetPixel(x + Hoffset, y + Voffset);
 		 
@@ -705,11 +703,8 @@ public class ImageEffects
 		int nMedianIndex = nMedianSize / 2;
 		int nIndex = 0;
 		int i;
-		int j;
 		int l;
 		int m;
-		int g;
-		int r;
 		int k;
 		
 		int[] aRvalues = new int[nMedianSize];
@@ -738,9 +733,9 @@ public class ImageEffects
 							int B=color.B;
 							int G=color.G;
 							int R=color.R;
-							aRvalues[m * nMsize + l] = (int)R;
-							aGvalues[m * nMsize + l] = (int)G;
-							aBvalues[m * nMsize + l] = (int)B;
+							aRvalues[m * nMsize + l] = R;
+							aGvalues[m * nMsize + l] = G;
+							aBvalues[m * nMsize + l] = B;
 						}
 					}
 					nIndex = 0;
@@ -768,9 +763,9 @@ public class ImageEffects
 				memcpy(aGvalues, ref aSortedGvalues, nTotalBytesOfRow);
 				memcpy(aBvalues, ref aSortedBvalues, nTotalBytesOfRow);
 
-				QuickSort(ref aSortedRvalues, nMedianSize);
-				QuickSort(ref aSortedGvalues, nMedianSize);
-				QuickSort(ref aSortedBvalues, nMedianSize);
+				Sort(ref aSortedRvalues, nMedianSize);
+				Sort(ref aSortedGvalues, nMedianSize);
+				Sort(ref aSortedBvalues, nMedianSize);
 
 				byte red=Convert.ToByte(aSortedRvalues[nMedianIndex]);
 				byte green=Convert.ToByte(aSortedGvalues[nMedianIndex]);
@@ -847,7 +842,6 @@ public class ImageEffects
 			{
 				byte R, G, B;
 				Color color = GetPixel(x, y);
-				byte A=color.A;
 				R=color.R;
 				G=color.G;
 				B=color.B;
@@ -881,10 +875,10 @@ public class ImageEffects
 		int k;
 		// i splits the ramp. Example: (255, 0, 0) gives i = 85.
 		int i = (R + G + B) / 3;
-		int l = 1 * 256 - i;
+		int l = 256 - i;
 		if (i > 0)
 		{
-			double f = (double)1 / i;
+			double f = 1.0 / i;
 			for (j = 0; j <= i; ++j){
 				double d = f * j;
 				rTable[j] = (int)(R * d);
@@ -896,7 +890,7 @@ public class ImageEffects
 		// becomes white.
 		if (l > 0)
 		{
-			double f = (double)1 / l;
+			double f = 1.0 / l;
 			for (j = i; j < 256; ++j)
 			{
 				double d = f * (j - i);
