@@ -20,21 +20,21 @@ namespace Alleza.Net.Read1DBarcode
 	        // the spaces, in odd positions, the second.
 	        for (int i = 0; i < strBCBin.Length; i += 10) 
 	        {
-		        string str1 = "";
-		        string str2 = "";
+		        string strBars = "";
+		        string strSpaces = "";
 
 		        for (int j = 0; j < 10; j += 2) 
 		        {
-			        str1 = str1 + ExString.SubstringEx(strBCBin, i + j, 1);
+			        strBars = strBars + ExString.SubstringEx(strBCBin, i + j, 1);
 		        }
 
-		        strRes = strRes + parsePattern(str1);
+		        strRes = strRes + parsePattern(strBars);
 
 		        for (int j = 1; j < 10; j += 2) 
 		        {
-			        str2 = str2 + ExString.SubstringEx(strBCBin, i + j, 1);
+			        strSpaces = strSpaces + ExString.SubstringEx(strBCBin, i + j, 1);
 		        }
-		        strRes = strRes + parsePattern(str2);
+		        strRes = strRes + parsePattern(strSpaces);
 	        }
 	        return strRes;
         }

@@ -15,7 +15,6 @@ namespace Alleza.Net.Read1DBarcode
 	        public string ModeC;
         }
 
-        float fScore = 0;
         /// <summary>
         /// Holds values 0 to 98 only. Start, stop and shift-code patterns are handled in Decode,
         /// not through the table.
@@ -143,29 +142,28 @@ namespace Alleza.Net.Read1DBarcode
         {
 	        string strRes = "", strPattern;
 
-	        string str1 = strBCData;
 	        int nMode = 0;
 
 	        // The start symbol picks the first set: 0 for A, 1 for B, 2 for C. Without a known
 	        // start it defaults to A.
-	        if (ExString.SubstringEx(str1, 0, 11) == "11010000100") 
+	        if (ExString.SubstringEx(strBCData, 0, 11) == "11010000100") 
 	        {
 		        nMode = 0;
 	        }
-	        else if (ExString.SubstringEx(str1, 0, 11) == "11010010000") 
+	        else if (ExString.SubstringEx(strBCData, 0, 11) == "11010010000") 
 	        {
 		        nMode = 1;
 	        }
-	        else if (ExString.SubstringEx(str1, 0, 11) == "11010011100") 
+	        else if (ExString.SubstringEx(strBCData, 0, 11) == "11010011100") 
 	        {
 		        nMode = 2;
 	        }
 
             // Stops 33 modules early, which leaves out the check symbol and the 13-module stop
             // pattern.
-            for (int i = 11; i < str1.Length - 33; i += 11) 
+            for (int i = 11; i < strBCData.Length - 33; i += 11) 
 	        {
-		        strPattern = ExString.SubstringEx(str1, i, 11);
+		        strPattern = ExString.SubstringEx(strBCData, i, 11);
 		        // Switch symbols change the set for all later symbols and add nothing to the
 		        // output. A switch to the current set is decoded as an ordinary value.
 		        if (nMode != 1 && strPattern == "10111101110")

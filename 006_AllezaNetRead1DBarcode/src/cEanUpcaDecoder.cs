@@ -32,7 +32,7 @@ namespace Alleza.Net.Read1DBarcode
 
 	        // The right half starts three modules past the middle. For 95 modules that is index
 	        // 50, after the guard at 45 to 49.
-	        string strCentralGuardBar = ExString.SubstringEx(strBCData, strBCData.Length/2 + 3);
+	        string strRightHalf = ExString.SubstringEx(strBCData, strBCData.Length/2 + 3);
 
 	        string[] sParityPattern = {"000000", "001011", "001101", "001110", 
 		        "010011", "011001", "011100", "010101", "010110", "011010"};
@@ -78,8 +78,8 @@ namespace Alleza.Net.Read1DBarcode
 				        // leading 0. EAN-8 has no parity digit.
 				        str1 = (strType == "EAN 8" ? "" : j.ToString()) + strRes;
 				        // The last three modules are the end guard and are not decoded.
-				        for (k = 0; k < strCentralGuardBar.Length - 3; k += 7)
-					        str1 = str1 + parsePattern(ExString.SubstringEx(strCentralGuardBar, k, 7), 1);
+				        for (k = 0; k < strRightHalf.Length - 3; k += 7)
+					        str1 = str1 + parsePattern(ExString.SubstringEx(strRightHalf, k, 7), 1);
 				        break;
 			        }
 		        }
