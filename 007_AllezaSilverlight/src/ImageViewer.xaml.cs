@@ -365,7 +365,7 @@ namespace Alleza.Silverlight
             {
                 return true;
             }
-            return false; ;
+            return false;
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Alleza.Silverlight
             int _Width = bmp.PixelWidth;
             // Threshold on the sum of three 0..255 channels, so the sum ranges 0..765 and 500 sits
             // about two thirds of the way up.
-            int tt = 500;
+            int nThreshold = 500;
             for (int h = 0; h < _Height; h++)
             {
                 // Each row starts at a fixed offset in both buffers, so the padding byte at the
@@ -472,7 +472,7 @@ namespace Alleza.Silverlight
                 for (int w = 0; w < _Width; w++)
                 {
                     Sum = Src[addSrc] + Src[addSrc + 1] + Src[addSrc + 2];
-                    if (Sum > tt)
+                    if (Sum > nThreshold)
                     {
                         PowSum += (byte)nPower;
                     }
@@ -1313,7 +1313,7 @@ namespace Alleza.Silverlight
         {
             if (imageCompression == ImageCompression.JPEG)
             {
-                SavetoMultiPageTiff2(imageCompression);
+                SavetoMultiPageTiffByCompression(imageCompression);
                 return;
             }
 
@@ -1478,7 +1478,7 @@ namespace Alleza.Silverlight
         /// Dispatches to the per-compression multi-page writers, which read the by-size and crop
         /// flags.
         /// </summary>
-        private void SavetoMultiPageTiff2(ImageCompression imageCompression)
+        private void SavetoMultiPageTiffByCompression(ImageCompression imageCompression)
         {
             if (CheckifImageSelected())
             {
@@ -1867,13 +1867,13 @@ namespace Alleza.Silverlight
                     wbOriginalBitmapList.Add(_currentImage);
                     stream.Close();
                 }
-                else if (file.Extension.ToLower() == ".bmp" || file.Extension.ToLower() == ".BMP")
+                else if (file.Extension.ToLower() == ".bmp")
                 {
                     Stream bmpStream = file.OpenRead();
                     LoadBitmap(bmpStream);
                     bmpStream.Close();
                 }
-                else if (file.Extension.ToLower() == ".gif" || file.Extension.ToLower() == ".GIF")
+                else if (file.Extension.ToLower() == ".gif")
                 {
                     Stream gifStream = file.OpenRead();
                     LoadGif(gifStream);
@@ -1950,7 +1950,7 @@ namespace Alleza.Silverlight
                 this.imgCurrentImage.Source = _currentImage;
                 wbOriginalBitmapList.Add(_currentImage);
             }
-            else if (strExtension == "tiff" || strExtension == "tiff" || strExtension == "tif")
+            else if (strExtension == "tiff" || strExtension == "tif")
             {
                 LoadTif(stream);
             }
@@ -2035,7 +2035,7 @@ namespace Alleza.Silverlight
                 // The page slot is only written when the selected index lies inside the page list.
                 if (iSelImageIndex >= 0 && iSelImageIndex < _images.Count())
                 {
-                    _images[iSelImageIndex].ImageSource = _currentImage; ;
+                    _images[iSelImageIndex].ImageSource = _currentImage;
                 }
                 this.imgCurrentImage.Source = this._currentImage;
                 // Setting the items source to null and back forces the thumbnail list to rebuild,
@@ -2396,7 +2396,7 @@ namespace Alleza.Silverlight
 
             SavetoPdfFromBitmap(PdfSource, buffer);
 
-            CreatePdf2(stream);
+            CreatePdf(stream);
         }
 
         /// <summary>
@@ -2408,8 +2408,6 @@ namespace Alleza.Silverlight
 
 
             MemoryStream ms = new MemoryStream(b);
-
-            BitmapImage bitmap = new BitmapImage();
 
             PdfPage page = document.AddPage();
             XGraphics gfx = XGraphics.FromPdfPage(page);
@@ -2448,7 +2446,7 @@ namespace Alleza.Silverlight
 
                 SavetoPdfFromBitmap(PdfSource, buffer);
             }
-            CreatePdf2(stream);
+            CreatePdf(stream);
         }
 
         /// <summary>
@@ -2462,8 +2460,6 @@ namespace Alleza.Silverlight
             string strBase64Data = encoder.EncodeToString(wb);
             byte[] buffer = Convert.FromBase64String(strBase64Data);
             MemoryStream ms = new MemoryStream(buffer);
-
-            BitmapImage bitmap = new BitmapImage();
 
             PdfPage page = PdfSource.AddPage();
             XImage img = XImage.FromStream(ms);
@@ -2487,14 +2483,12 @@ namespace Alleza.Silverlight
                 iPageHeight = iImageHeight;
             }
 
-            WriteableBitmap _currentBySizeImage = ChangeBitmapSize(wbitmap, iImageWidth, iImageHeight);
+            WriteableBitmap sizedBitmap = ChangeBitmapSize(wbitmap, iImageWidth, iImageHeight);
 
             AllezaImageExt.IO.Jpeg.JpegEncoder encoder = new AllezaImageExt.IO.Jpeg.JpegEncoder();
-            string strBase64Data = encoder.EncodeToString(_currentBySizeImage);
+            string strBase64Data = encoder.EncodeToString(sizedBitmap);
             byte[] buffer = Convert.FromBase64String(strBase64Data);
             MemoryStream ms = new MemoryStream(buffer);
-
-            BitmapImage bitmap = new BitmapImage();
 
             PdfPage page = PdfSource.AddPage();
             XImage img = XImage.FromStream(ms);
@@ -2563,9 +2557,9 @@ namespace Alleza.Silverlight
                 strTextList.Add(dStr);
             }
 
-            int xx = strTextList.Count;
+            int lineCount = strTextList.Count;
 
-            for (int i = 0; i < xx; i++)
+            for (int i = 0; i < lineCount; i++)
             {
                 // Line i is drawn (size+5)*i below the first: at size 12 lines are 17 apart.
                 gfx.DrawString(strTextList[i], new XFont(fontfamily.ToString(), iFontSize), brush, new XPoint(position.X, position.Y + (iFontSize + 5) * i));
@@ -2598,9 +2592,9 @@ namespace Alleza.Silverlight
             rectangle.Width = PageWidth;
             rectangle.Height = PageHeight;
             rectangle.Fill = brush;
-            WriteableBitmap rotatedSurface = new WriteableBitmap(rectangle, null);
-            rotatedSurface.Invalidate();
-            return rotatedSurface;
+            WriteableBitmap background = new WriteableBitmap(rectangle, null);
+            background.Invalidate();
+            return background;
         }
 
         /// <summary>
@@ -2703,8 +2697,6 @@ namespace Alleza.Silverlight
             byte[] buffer = Convert.FromBase64String(strBase64Data);
             MemoryStream ms = new MemoryStream(buffer);
 
-            BitmapImage bitmap = new BitmapImage();
-
             PdfPage page = PdfSource.InsertPage(iPageNo);
             XImage img = XImage.FromStream(ms);
             AddPageToDocument(page, strText, TextPos, FontColor, fontfamily, iFontSize, img);
@@ -2724,14 +2716,12 @@ namespace Alleza.Silverlight
                 return;
             }
 
-            WriteableBitmap _currentBySizeImage = ChangeBitmapSize(wbitmap, iImageWidth, iImageHeight);
+            WriteableBitmap sizedBitmap = ChangeBitmapSize(wbitmap, iImageWidth, iImageHeight);
 
             AllezaImageExt.IO.Jpeg.JpegEncoder encoder = new AllezaImageExt.IO.Jpeg.JpegEncoder();
-            string strBase64Data = encoder.EncodeToString(_currentBySizeImage);
+            string strBase64Data = encoder.EncodeToString(sizedBitmap);
             byte[] buffer = Convert.FromBase64String(strBase64Data);
             MemoryStream ms = new MemoryStream(buffer);
-
-            BitmapImage bitmap = new BitmapImage();
 
             PdfPage page = PdfSource.InsertPage(iPageNo);
             XImage img = XImage.FromStream(ms);
@@ -2745,14 +2735,13 @@ namespace Alleza.Silverlight
             AllezaImageExt.IO.Jpeg.JpegEncoder encoder = new AllezaImageExt.IO.Jpeg.JpegEncoder();
             for (int i = 0; i < this._images.Count(); i++)
             {
-                WriteableBitmap _currentBySizeImage = null;
-                _currentBySizeImage = ChangeImageSize(_images[i].ImageSource, iPageWidth, iPageHeight);
-                string strBase64Data = encoder.EncodeToString(_currentBySizeImage);
+                WriteableBitmap sizedBitmap = ChangeImageSize(_images[i].ImageSource, iPageWidth, iPageHeight);
+                string strBase64Data = encoder.EncodeToString(sizedBitmap);
                 byte[] buffer = Convert.FromBase64String(strBase64Data);
 
                 SavetoPdfFromBitmap(PdfSource, buffer);
             }
-            CreatePdf2(stream);
+            CreatePdf(stream);
         }
 
         /// <summary>
@@ -2771,7 +2760,7 @@ namespace Alleza.Silverlight
 
             SavetoPdfFromBitmap(PdfSource, buffer);
 
-            CreatePdf2(stream);
+            CreatePdf(stream);
         }
 
         /// <summary>
@@ -2783,35 +2772,33 @@ namespace Alleza.Silverlight
             AllezaImageExt.IO.Jpeg.JpegEncoder encoder = new AllezaImageExt.IO.Jpeg.JpegEncoder();
             for (int i = 0; i < this._images.Count(); i++)
             {
-                WriteableBitmap _currentBySizeImage = null;
-                _currentBySizeImage = GetSelectRectWriteableBitmap(_images[i].ImageSource);
-                string strBase64Data = encoder.EncodeToString(_currentBySizeImage);
+                WriteableBitmap sizedBitmap = GetSelectRectWriteableBitmap(_images[i].ImageSource);
+                string strBase64Data = encoder.EncodeToString(sizedBitmap);
                 byte[] buffer = Convert.FromBase64String(strBase64Data);
 
                 SavetoPdfFromBitmap(PdfSource, buffer);
             }
-            CreatePdf2(stream);
+            CreatePdf(stream);
 
         }
 
         public void SaveBySizePdf(Stream stream, int iPageWidth, int iPageHeight)
         {
             AllezaImageExt.IO.Jpeg.JpegEncoder encoder = new AllezaImageExt.IO.Jpeg.JpegEncoder();
-            WriteableBitmap _currentBySizeImage = null;
-            _currentBySizeImage = ChangeImageSize(_currentImage, iPageWidth, iPageHeight);
-            string strBase64Data = encoder.EncodeToString(_currentBySizeImage);
+            WriteableBitmap sizedBitmap = ChangeImageSize(_currentImage, iPageWidth, iPageHeight);
+            string strBase64Data = encoder.EncodeToString(sizedBitmap);
             byte[] buffer = Convert.FromBase64String(strBase64Data);
 
             SavetoPdfFromBitmap(PdfSource, buffer);
 
-            CreatePdf2(stream);
+            CreatePdf(stream);
         }
 
         /// <summary>
         /// Writes the pending document to the stream and starts a new one; with no pages it returns
         /// and keeps the document.
         /// </summary>
-        private void CreatePdf2(Stream stream)
+        private void CreatePdf(Stream stream)
         {
             PdfSource.Info.Title = PdfTitle;
             PdfSource.Info.Creator = PdfCreator;
@@ -2842,15 +2829,14 @@ namespace Alleza.Silverlight
             image.Source = bitmap;
             image.Width = Width;
             image.Height = Height;
-            image.Source = bitmap;
 
-            WriteableBitmap rotatedSurface = new WriteableBitmap(Width, Height);
+            WriteableBitmap sizedBitmap = new WriteableBitmap(Width, Height);
 
-            rotatedSurface.Render(image, null);
+            sizedBitmap.Render(image, null);
 
-            rotatedSurface.Invalidate();
+            sizedBitmap.Invalidate();
 
-            return rotatedSurface;
+            return sizedBitmap;
         }
 
         private void AddPageToDocumentEx(XGraphics gfx, string strText, System.Windows.Point Point, Color FontColor, FontFamily fontfamily, int iFontSize, XImage img)
@@ -3267,13 +3253,13 @@ namespace Alleza.Silverlight
                     newHeight = Math.Min(newHeight, _currentImage.PixelHeight - ny);
                     wbSelectBitmap = new WriteableBitmap(newWidth, newHeight);
 
-                    int _temp_width = Convert.ToInt32(_currentImage.PixelWidth);
-                    int _temp_height = Convert.ToInt32(_currentImage.PixelHeight);
+                    int sourceWidth = _currentImage.PixelWidth;
+                    int sourceHeight = _currentImage.PixelHeight;
 
 
                     // Stops when the region lies partly outside the source; the copy below reads
                     // Pixels by row*width+column and needs every index in range.
-                    if (nx < 0 || ny < 0 || newHeight + ny > _temp_height || newWidth + nx > _temp_width)
+                    if (nx < 0 || ny < 0 || newHeight + ny > sourceHeight || newWidth + nx > sourceWidth)
                     {
                         return;
                     }
@@ -3284,7 +3270,7 @@ namespace Alleza.Silverlight
                         {
                             // Pixels is one row-major array, so the source index is
                             // row*width+column and the target index uses the region width.
-                            wbSelectBitmap.Pixels[((i - ny) * newWidth) + (j - nx)] = _currentImage.Pixels[(i * _temp_width) + j];
+                            wbSelectBitmap.Pixels[((i - ny) * newWidth) + (j - nx)] = _currentImage.Pixels[(i * sourceWidth) + j];
                         }
                     }
                     wbSelectBitmap.Invalidate();
@@ -3316,20 +3302,20 @@ namespace Alleza.Silverlight
             newWidth = Math.Min(newWidth, bitmap.PixelWidth - nx);
             newHeight = Math.Min(newHeight, bitmap.PixelHeight - ny);
 
-            WriteableBitmap wbSelectBitmap2 = new WriteableBitmap(newWidth, newHeight);
+            WriteableBitmap selection = new WriteableBitmap(newWidth, newHeight);
 
-            int _temp_width = Convert.ToInt32(bitmap.PixelWidth);
+            int sourceWidth = bitmap.PixelWidth;
 
             for (int i = ny; i < newHeight + ny; i++)
             {
                 for (int j = nx; j < newWidth + nx; j++)
                 {
-                    wbSelectBitmap2.Pixels[((i - ny) * newWidth) + (j - nx)] = bitmap.Pixels[(i * _temp_width) + j];
+                    selection.Pixels[((i - ny) * newWidth) + (j - nx)] = bitmap.Pixels[(i * sourceWidth) + j];
                 }
             }
-            wbSelectBitmap2.Invalidate();
+            selection.Invalidate();
 
-            return wbSelectBitmap2;
+            return selection;
         }
         private void imgCurrentImage_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -3414,7 +3400,7 @@ namespace Alleza.Silverlight
                 AllezaImageExt.IO.Bmp.BmpEncoder encoder = new AllezaImageExt.IO.Bmp.BmpEncoder();
                 ExtendedImage temp = wbSelectBitmap.ToImage();
                 encoder.Encode(temp, stream);
-                HideRectangle();
+                EndSelectionDrag();
             }
         }
         public void CropToJpeg(Stream stream)
@@ -3429,7 +3415,7 @@ namespace Alleza.Silverlight
                 encoder.Quality = JPEGQuality;
                 ExtendedImage temp = wbSelectBitmap.ToImage();
                 encoder.Encode(temp, stream);
-                HideRectangle();
+                EndSelectionDrag();
             }
         }
 
@@ -3447,7 +3433,7 @@ namespace Alleza.Silverlight
                 ExtendedImage temp = wbSelectBitmap.ToImage();
                 encoder.IsWritingUncompressed = !UsePNGCompression;
                 encoder.Encode(temp, stream);
-                HideRectangle();
+                EndSelectionDrag();
             }
         }
         /// <summary>
@@ -3614,11 +3600,11 @@ namespace Alleza.Silverlight
 
                 }
                 // Ends the drag state even when the dialog is cancelled.
-                HideRectangle();
+                EndSelectionDrag();
             }
         }
 
-        private void HideRectangle()
+        private void EndSelectionDrag()
         {
             bLeftup = false;
         }
@@ -3669,8 +3655,7 @@ namespace Alleza.Silverlight
         /// </summary>
         private void rectangle1_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Size newSize = e.NewSize;
-            if (newSize.Width <= 0 || e.NewSize.Height <= 0)
+            if (e.NewSize.Width <= 0 || e.NewSize.Height <= 0)
             {
                 m_IsDrawSelectionRect = false;
             }
@@ -3774,7 +3759,6 @@ namespace Alleza.Silverlight
             if (UndoBitmapSel > 10)
             {
                 UndoBitmapSel = 10;
-                Undobitmap = null;
 
                 // The undo list holds copies, so later edits to the shown bitmap do not change
                 // saved steps.
@@ -3785,7 +3769,6 @@ namespace Alleza.Silverlight
             }
             else
             {
-                Undobitmap = null;
                 Undobitmap = new WriteableBitmap(bitmap);
                 Undobitmap.Invalidate();
                 wbUndoList.Add(Undobitmap);
