@@ -71,7 +71,7 @@ namespace Alleza.Tests
             Func<int, int, int> image = (x, y) => Rgb(x * 10, y * 10, 30);
             WriteableBitmap bitmap = Make(10, 8, image);
             ImageEffects effects = Open(bitmap);
-            // As the control's ShowPrt builds it: a copy of the selection read through GetPixel1.
+            // As the control's ChooseRegion builds it: a copy of the selection read through GetPixel1.
             int X1 = 3, Y1 = 2, nwidth = 4, nheight = 5;
             WriteableBitmap source = new WriteableBitmap(nwidth, nheight);
             for (int i = 0; i < nheight; i++)

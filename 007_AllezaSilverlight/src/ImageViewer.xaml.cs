@@ -105,13 +105,13 @@ namespace Alleza.Silverlight
             ImageViewerControl control = sender as ImageViewerControl;
             if (control.UseSelRectangle)
             {
-                control.rectangle1.Visibility = Visibility.Visible;
+                control.rectSelection.Visibility = Visibility.Visible;
             }
             else
             {
-                control.rectangle1.Width = 0;
-                control.rectangle1.Height = 0;
-                control.rectangle1.Visibility = Visibility.Collapsed;
+                control.rectSelection.Width = 0;
+                control.rectSelection.Height = 0;
+                control.rectSelection.Visibility = Visibility.Collapsed;
             }
         }
         public string LicenseKey
@@ -240,7 +240,7 @@ namespace Alleza.Silverlight
             bImageLeftDown = false;
             bLeftup = false;
             UseSelRectangle = true;
-            rectangle1.Visibility = Visibility.Collapsed;
+            rectSelection.Visibility = Visibility.Collapsed;
             UsePNGCompression = true;
 
             PdfCreationDate = DateTime.Now.ToLocalTime();
@@ -734,7 +734,7 @@ namespace Alleza.Silverlight
             {
                 // A click with selection off, or with no rectangle drawn since the press, leaves
                 // the whole image chosen.
-                if (!UseSelRectangle || !(rectangle1.Width > 0 && rectangle1.Height > 0))
+                if (!UseSelRectangle || !(rectSelection.Width > 0 && rectSelection.Height > 0))
                 {
                     isdown = false;
                     isChoose = false;
@@ -745,15 +745,15 @@ namespace Alleza.Silverlight
                 // gives 2, so a 100-wide rectangle covers 200 source pixels.
                 double nXscale = imgSourceWidth / imgNewWidth;
                 double nYscale = imgSourceHeight / imgNewHeight;
-                this.nwidth = (int)(rectangle1.Width * nXscale);
-                this.nheight = (int)(rectangle1.Height * nYscale);
+                this.nwidth = (int)(rectSelection.Width * nXscale);
+                this.nheight = (int)(rectSelection.Height * nYscale);
                 // The corner comes from the tracked image-space corner, not from the press point,
                 // so selections dragged up or left also start at their top-left.
                 this.Y1 = (int)(RectCapTop * nYscale);
                 this.X1 = (int)(RectCapLeft * nXscale);
                 isdown = false;
                 isChoose = true;
-                ShowPrt();
+                ChooseRegion();
             }
         }
 
@@ -761,7 +761,7 @@ namespace Alleza.Silverlight
         /// Builds a bitmap of the chosen region from the effect helper's pixels and hands it back
         /// with its offset, so the next effect acts on that region only.
         /// </summary>
-        private void ShowPrt()
+        private void ChooseRegion()
         {
             WriteableBitmap source = new WriteableBitmap(nwidth, nheight);
             for (int i = 0; i < nheight; i++)
@@ -794,9 +794,9 @@ namespace Alleza.Silverlight
             this.wbOriginalBitmapList[wbOriginalBitmapListSel] = new WriteableBitmap(_currentImage);
             this.wbOriginalBitmapList[wbOriginalBitmapListSel].Invalidate();
             this.imgCurrentImage.Source = _currentImage;
-            this.rectangle1.Height = 0;
-            this.rectangle1.Width = 0;
-            this.rectangle1.Margin = new Thickness(0);
+            this.rectSelection.Height = 0;
+            this.rectSelection.Width = 0;
+            this.rectSelection.Margin = new Thickness(0);
         }
         /// <summary>
         /// Each new display size rebuilds the effect helper over the whole current image and drops
@@ -824,7 +824,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.AntiNoise(iAntiNoise);
             clearRectangle();
         }
@@ -834,7 +834,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Blur(iBlur);
             clearRectangle();
         }
@@ -844,7 +844,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Diffuse(iDiffuse);
             clearRectangle();
         }
@@ -854,7 +854,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Emboss(iEmbossValue, iEmbossType);
             clearRectangle();
         }
@@ -864,7 +864,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.FocalBW();
             clearRectangle();
         }
@@ -874,7 +874,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             // Two colours as 32-bit ARGB: -1 is 0xFFFFFFFF (opaque white) and -16777216 is
             // 0xFF000000 (opaque black).
             int color1 = -1;
@@ -888,7 +888,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             // The helper takes the type first and the amount second, the reverse of this method's
             // parameters.
             imageEffects.Mosaic(iMosaicType, iMosaic);
@@ -900,7 +900,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Noise(iNoiseType, iNoise);
             clearRectangle();
         }
@@ -910,7 +910,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Sharpen();
             clearRectangle();
         }
@@ -920,7 +920,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.SharpenEdge(iSharpenEdge);
             clearRectangle();
         }
@@ -930,7 +930,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Twirl(iTwirl);
             clearRectangle();
         }
@@ -940,7 +940,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Median(iMedian);
             clearRectangle();
         }
@@ -953,7 +953,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Brightness(iRed, 0, 0);
             clearRectangle();
         }
@@ -964,7 +964,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Brightness(0, iGreen, 0);
             clearRectangle();
         }
@@ -975,7 +975,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Brightness(0, 0, iBlue);
             clearRectangle();
         }
@@ -987,7 +987,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Brightness(iBrightness, iBrightness, iBrightness);
             clearRectangle();
         }
@@ -997,7 +997,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Contrast(iContrast);
             clearRectangle();
         }
@@ -1007,7 +1007,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Gamma(iGamma);
             clearRectangle();
         }
@@ -1021,7 +1021,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Hue(iHue1, iHue2, iHue3);
             clearRectangle();
         }
@@ -1031,7 +1031,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Desaturate();
             clearRectangle();
         }
@@ -1041,7 +1041,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Invert();
             clearRectangle();
         }
@@ -1051,7 +1051,7 @@ namespace Alleza.Silverlight
             if (!isShow)
                 return;
             if (isChoose)
-                ShowPrt();
+                ChooseRegion();
             imageEffects.Lightness(iLightness, iLightness, iLightness);
             clearRectangle();
         }
@@ -3052,15 +3052,15 @@ namespace Alleza.Silverlight
 
                 bImageLeftDown = true;
                 // A new press starts a new rectangle, so a click without a drag has none.
-                rectangle1.Width = 0;
-                rectangle1.Height = 0;
+                rectSelection.Width = 0;
+                rectSelection.Height = 0;
                 RectCapLeft = e.GetPosition(imgCurrentImage).X;
                 RectCapTop = e.GetPosition(imgCurrentImage).Y;
 
                 m_dOriginalBLeftDownPointX = e.GetPosition(imgCurrentImage).X;
                 m_dOriginalBLeftDownPointY = e.GetPosition(imgCurrentImage).Y;
                 bLeftup = true;
-                rectangle1.Visibility = Visibility.Visible;
+                rectSelection.Visibility = Visibility.Visible;
             }
             // The effect-region press is recorded whether or not a selection starts.
             buttonDown(e);
@@ -3129,16 +3129,16 @@ namespace Alleza.Silverlight
                         // The rectangle lives in the image column while the press point is in root
                         // coordinates, so the thumbnail list width is subtracted. ListBoxWidth is
                         // 0 when the list is hidden or on the right, so no shift applies then.
-                        rectangle1.Margin = new Thickness(ImageLeftDownX - ListBoxWidth, ImageLeftDownY, 0, 0);
+                        rectSelection.Margin = new Thickness(ImageLeftDownX - ListBoxWidth, ImageLeftDownY, 0, 0);
                         height = Math.Abs(MouseMoveY - ImageLeftDownY);
                     }
                     else
                     {
-                        rectangle1.Margin = new Thickness(ImageLeftDownX - ListBoxWidth, MouseMoveY, 0, 0);
+                        rectSelection.Margin = new Thickness(ImageLeftDownX - ListBoxWidth, MouseMoveY, 0, 0);
                         height = Math.Abs(ImageLeftDownY - MouseMoveY);
                     }
-                    rectangle1.Width = width;
-                    rectangle1.Height = height;
+                    rectSelection.Width = width;
+                    rectSelection.Height = height;
                 }
                 else
                 {
@@ -3146,21 +3146,21 @@ namespace Alleza.Silverlight
                     double height = 0;
                     if (MouseMoveY >= ImageLeftDownY)
                     {
-                        rectangle1.Margin = new Thickness(MouseMoveX - ListBoxWidth, ImageLeftDownY, 0, 0);
+                        rectSelection.Margin = new Thickness(MouseMoveX - ListBoxWidth, ImageLeftDownY, 0, 0);
                         height = Math.Abs(MouseMoveY - ImageLeftDownY);
                     }
                     else
                     {
-                        rectangle1.Margin = new Thickness(MouseMoveX - ListBoxWidth, MouseMoveY, 0, 0);
+                        rectSelection.Margin = new Thickness(MouseMoveX - ListBoxWidth, MouseMoveY, 0, 0);
                         height = Math.Abs(ImageLeftDownY - MouseMoveY);
                     }
-                    rectangle1.Width = width;
-                    rectangle1.Height = height;
+                    rectSelection.Width = width;
+                    rectSelection.Height = height;
 
                 }
                 // Width and height in displayed pixels, kept for scaling into source pixels later.
-                RectWidth = rectangle1.Width;
-                RectHeight = rectangle1.Height;
+                RectWidth = rectSelection.Width;
+                RectHeight = rectSelection.Height;
                 // RectCapLeft and RectCapTop hold the crop corner in image coordinates. Dragging
                 // left and down moves only the left edge; dragging left and up moves both.
                 if (MouseMoveImageX <= m_dOriginalBLeftDownPointX && MouseMoveImageY >= m_dOriginalBLeftDownPointY)
@@ -3183,7 +3183,7 @@ namespace Alleza.Silverlight
             }
         }
 
-        private void rectangle1_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void rectSelection_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (UseSelRectangle)
             {
@@ -3355,7 +3355,7 @@ namespace Alleza.Silverlight
 
         }
 
-        private void rectangle1_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void rectSelection_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
         }
 
@@ -3374,7 +3374,7 @@ namespace Alleza.Silverlight
             ListBoxHeight = e.NewSize.Height;
         }
 
-        private void rectangle1_MouseMove(object sender, MouseEventArgs e)
+        private void rectSelection_MouseMove(object sender, MouseEventArgs e)
         {
             if (UseSelRectangle)
             {
@@ -3643,17 +3643,17 @@ namespace Alleza.Silverlight
         /// </summary>
         private void RectangleHide()
         {
-            rectangle1.Width = 0;
-            rectangle1.Height = 0;
+            rectSelection.Width = 0;
+            rectSelection.Height = 0;
             wbSelectBitmap = null;
-            rectangle1.Visibility = Visibility.Collapsed;
+            rectSelection.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>
         /// The selection counts as drawn only while the rectangle has a positive width and height;
         /// the crop and zone barcode calls test this flag.
         /// </summary>
-        private void rectangle1_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void rectSelection_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (e.NewSize.Width <= 0 || e.NewSize.Height <= 0)
             {
