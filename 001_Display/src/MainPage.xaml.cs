@@ -143,7 +143,7 @@ namespace Display
             _checkValueChange = true;
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void btnSaveBySizeBmp_Click(object sender, RoutedEventArgs e)
         {
             var w = new SaveFileDialog();
             w.Filter = "Bmp File(*.bmp)|*.bmp";
@@ -158,7 +158,7 @@ namespace Display
             }
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void btnSaveBySizeJpeg_Click(object sender, RoutedEventArgs e)
         {
             var w = new SaveFileDialog();
             w.Filter = "Jpeg File(*.jpg)|*.jpg";
@@ -172,7 +172,7 @@ namespace Display
             }
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void btnSaveBySizePng_Click(object sender, RoutedEventArgs e)
         {
             var w = new SaveFileDialog();
             w.Filter = "Png File(*.png)|*.png";
@@ -187,7 +187,7 @@ namespace Display
             }
         }
 
-        private void button5_Click(object sender, RoutedEventArgs e)
+        private void btnCropToBmp_Click(object sender, RoutedEventArgs e)
         {
             // A crop needs a drawn selection. The check runs before the dialog so no file is
             // chosen for nothing.
@@ -206,7 +206,7 @@ namespace Display
             }
         }
 
-        private void button6_Click(object sender, RoutedEventArgs e)
+        private void btnCropToJpeg_Click(object sender, RoutedEventArgs e)
         {
             if (ucImageViewer.IsDrawSelectionRect)
             {
@@ -223,7 +223,7 @@ namespace Display
             }
         }
 
-        private void button7_Click(object sender, RoutedEventArgs e)
+        private void btnCropToPng_Click(object sender, RoutedEventArgs e)
         {
             if (ucImageViewer.IsDrawSelectionRect)
             {
@@ -240,7 +240,7 @@ namespace Display
             }
         }
 
-        private void button9_Click(object sender, RoutedEventArgs e)
+        private void btnCrop_Click(object sender, RoutedEventArgs e)
         {
             if (ucImageViewer.IsDrawSelectionRect)
             {

@@ -162,7 +162,7 @@ namespace ImageEffects
             _checkValueChange = true;
         }
 
-        private void button13_Click(object sender, RoutedEventArgs e)
+        private void btnAntiNoise_Click(object sender, RoutedEventArgs e)
         {
             int radius = 0;
 
@@ -174,7 +174,7 @@ namespace ImageEffects
             ucImageViewer.AntiNoise(radius);
         }
 
-        private void button14_Click(object sender, RoutedEventArgs e)
+        private void btnBlur_Click(object sender, RoutedEventArgs e)
         {
             int radius = 0;
 
@@ -184,7 +184,7 @@ namespace ImageEffects
             ucImageViewer.Blur(radius);
         }
 
-        private void button15_Click(object sender, RoutedEventArgs e)
+        private void btnDiffuse_Click(object sender, RoutedEventArgs e)
         {
             int radius = 0;
 
@@ -194,7 +194,7 @@ namespace ImageEffects
             ucImageViewer.Diffuse(radius);
         }
 
-        private void button19_Click(object sender, RoutedEventArgs e)
+        private void btnMosaic_Click(object sender, RoutedEventArgs e)
         {
             int blockSize = 0;
 
@@ -204,7 +204,7 @@ namespace ImageEffects
             ucImageViewer.Mosaic(blockSize, cboMosaic.SelectedIndex);
         }
 
-        private void button16_Click(object sender, RoutedEventArgs e)
+        private void btnEmboss_Click(object sender, RoutedEventArgs e)
         {
             int amount = 0;
 
@@ -214,12 +214,12 @@ namespace ImageEffects
             ucImageViewer.Emboss(amount, cboEmboss.SelectedIndex);
         }
 
-        private void button17_Click(object sender, RoutedEventArgs e)
+        private void btnFocalBW_Click(object sender, RoutedEventArgs e)
         {
             ucImageViewer.FocalBW();
         }
 
-        private void button18_Click(object sender, RoutedEventArgs e)
+        private void btnMonochrome_Click(object sender, RoutedEventArgs e)
         {
             int depth = 0;
 
@@ -229,7 +229,7 @@ namespace ImageEffects
             ucImageViewer.Monochrome(depth);
         }
 
-        private void button20_Click(object sender, RoutedEventArgs e)
+        private void btnNoise_Click(object sender, RoutedEventArgs e)
         {
             int limit = 0;
 
@@ -239,12 +239,12 @@ namespace ImageEffects
             ucImageViewer.Noise(limit, cboNoise.SelectedIndex);
         }
 
-        private void button21_Click(object sender, RoutedEventArgs e)
+        private void btnSharpen_Click(object sender, RoutedEventArgs e)
         {
             ucImageViewer.Sharpen();
         }
 
-        private void button22_Click(object sender, RoutedEventArgs e)
+        private void btnSharpenEdge_Click(object sender, RoutedEventArgs e)
         {
             int count = 0;
 
@@ -254,7 +254,7 @@ namespace ImageEffects
             ucImageViewer.SharpenEdge(count);
         }
 
-        private void button23_Click(object sender, RoutedEventArgs e)
+        private void btnTwirl_Click(object sender, RoutedEventArgs e)
         {
             int count = 0;
 
@@ -365,7 +365,7 @@ namespace ImageEffects
             ucImageViewer.Lightness(value);
         }
 
-        private void button26_Click(object sender, RoutedEventArgs e)
+        private void btnUndo_Click(object sender, RoutedEventArgs e)
         {
             // While the box is ticked, full-image mode is requested again after every undo, not
             // only when the box is clicked.

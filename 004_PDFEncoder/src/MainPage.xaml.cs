@@ -29,18 +29,18 @@ namespace PDFEncoder
         }
 
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void btnLoadImage_Click(object sender, RoutedEventArgs e)
         {
             imageViewerControl1.LoadImage();
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void btnImageRotate_Click(object sender, RoutedEventArgs e)
         {
 
             imageViewerControl1.RotateImage();
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void btnSavePdf_Click(object sender, RoutedEventArgs e)
         {
 
             // Silverlight only lets SaveFileDialog.ShowDialog run from a user-initiated event such
@@ -62,7 +62,7 @@ namespace PDFEncoder
           
         }
 
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void btnSaveMultiPagePdf_Click(object sender, RoutedEventArgs e)
         {
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = "Pdf File(*.pdf)|*.pdf";
@@ -78,7 +78,7 @@ namespace PDFEncoder
             
         }
 
-        private void button5_Click(object sender, RoutedEventArgs e)
+        private void btnSaveBySizePdf_Click(object sender, RoutedEventArgs e)
         {
 
             SaveFileDialog dialog = new SaveFileDialog();
@@ -93,7 +93,7 @@ namespace PDFEncoder
             }
         }
 
-        private void button6_Click(object sender, RoutedEventArgs e)
+        private void btnSaveBySizeMultiPagePdf_Click(object sender, RoutedEventArgs e)
         {
             
             SaveFileDialog dialog = new SaveFileDialog();
@@ -107,7 +107,7 @@ namespace PDFEncoder
             }
         }
 
-        private void button7_Click(object sender, RoutedEventArgs e)
+        private void btnCropToPdf_Click(object sender, RoutedEventArgs e)
         {
             // Cropping needs a selection rectangle drawn on the viewer; without one the user gets
             // a message and no dialog opens.
@@ -131,7 +131,7 @@ namespace PDFEncoder
            
         }
 
-        private void button8_Click(object sender, RoutedEventArgs e)
+        private void btnCropToMultiPagePdf_Click(object sender, RoutedEventArgs e)
         {
             if (imageViewerControl1.IsDrawSelectionRect == true)
             {
@@ -151,7 +151,7 @@ namespace PDFEncoder
             }
         }
 
-        private void button9_Click(object sender, RoutedEventArgs e)
+        private void btnAddImageAndText_Click(object sender, RoutedEventArgs e)
         {
          
             Uri uri = new Uri("Tulipstest.jpg", UriKind.Relative);
@@ -218,7 +218,7 @@ namespace PDFEncoder
 
         }
 
-        private void button10_Click(object sender, RoutedEventArgs e)
+        private void btnAddText_Click(object sender, RoutedEventArgs e)
         {
             Color clrF = new Color(), clrB = new Color();
 
@@ -271,7 +271,7 @@ namespace PDFEncoder
             stream.Close();
         }
 
-        private void button11_Click(object sender, RoutedEventArgs e)
+        private void btnAddImage_Click(object sender, RoutedEventArgs e)
         {
             imageViewerControl1.PdfAuthor = "My Author";
             imageViewerControl1.PdfProducer = "My Producer";
@@ -301,7 +301,7 @@ namespace PDFEncoder
             stream.Close();
         }
 
-        private void button12_Click(object sender, RoutedEventArgs e)
+        private void btnCurrentImageWithAddedPage_Click(object sender, RoutedEventArgs e)
         {
             WriteableBitmap wBitmap = imageViewerControl1.GetCurrentImage();
             // GetCurrentImage returns null when no image has been loaded; its result is only
@@ -369,7 +369,7 @@ namespace PDFEncoder
 
         }
 
-        private void button13_Click(object sender, RoutedEventArgs e)
+        private void btnInsertImageAndText_Click(object sender, RoutedEventArgs e)
         {
             // Same null check as in the previous handler; the inserted page again uses the wbitmap
             // field.
