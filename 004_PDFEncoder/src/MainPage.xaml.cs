@@ -31,13 +31,13 @@ namespace PDFEncoder
 
         private void btnLoadImage_Click(object sender, RoutedEventArgs e)
         {
-            imageViewerControl1.LoadImage();
+            ucImageViewer.LoadImage();
         }
 
         private void btnImageRotate_Click(object sender, RoutedEventArgs e)
         {
 
-            imageViewerControl1.RotateImage();
+            ucImageViewer.RotateImage();
         }
 
         private void btnSavePdf_Click(object sender, RoutedEventArgs e)
@@ -56,7 +56,7 @@ namespace PDFEncoder
                 // OpenFile creates or overwrites the chosen file, and the stream is closed once
                 // the control has written to it.
                 stream = dialog.OpenFile();
-                imageViewerControl1.SavetoPdf(stream);
+                ucImageViewer.SavetoPdf(stream);
                 stream.Close();
             }
           
@@ -71,7 +71,7 @@ namespace PDFEncoder
             if(dialog.ShowDialog()==true)
             {
             stream=dialog.OpenFile();
-              imageViewerControl1.SavetoMultiPagePdf(stream);
+              ucImageViewer.SavetoMultiPagePdf(stream);
               stream.Close();
             }
             
@@ -88,7 +88,7 @@ namespace PDFEncoder
             {
                 stream = dialog.OpenFile();
                 // 640 by 480 matches the viewer's Width and Height in MainPage.xaml.
-                imageViewerControl1.SaveBySizePdf(stream, 640, 480);
+                ucImageViewer.SaveBySizePdf(stream, 640, 480);
                 stream.Close();
             }
         }
@@ -102,7 +102,7 @@ namespace PDFEncoder
             if (dialog.ShowDialog() == true)
             {
                 stream = dialog.OpenFile();
-                imageViewerControl1.SaveBySizeMultiPagePdf(stream, 640, 480);
+                ucImageViewer.SaveBySizeMultiPagePdf(stream, 640, 480);
                 stream.Close();
             }
         }
@@ -111,7 +111,7 @@ namespace PDFEncoder
         {
             // Cropping needs a selection rectangle drawn on the viewer; without one the user gets
             // a message and no dialog opens.
-            if (imageViewerControl1.IsDrawSelectionRect == true)
+            if (ucImageViewer.IsDrawSelectionRect == true)
             {
                 SaveFileDialog dialog = new SaveFileDialog();
                 dialog.Filter = "Pdf File(*.pdf)|*.pdf";
@@ -119,7 +119,7 @@ namespace PDFEncoder
                 if (dialog.ShowDialog() == true)
                 {
                     stream = dialog.OpenFile();
-                    imageViewerControl1.CropToPdf(stream);
+                    ucImageViewer.CropToPdf(stream);
                     stream.Close();
                 }
             }
@@ -133,7 +133,7 @@ namespace PDFEncoder
 
         private void btnCropToMultiPagePdf_Click(object sender, RoutedEventArgs e)
         {
-            if (imageViewerControl1.IsDrawSelectionRect == true)
+            if (ucImageViewer.IsDrawSelectionRect == true)
             {
                 SaveFileDialog dialog = new SaveFileDialog();
                 dialog.Filter = "Pdf File(*.pdf)|*.pdf";
@@ -141,7 +141,7 @@ namespace PDFEncoder
                 if (dialog.ShowDialog() == true)
                 {
                     stream = dialog.OpenFile();
-                    imageViewerControl1.CropToMultiPagePdf(stream);
+                    ucImageViewer.CropToMultiPagePdf(stream);
                     stream.Close();
                 }
             }
@@ -173,13 +173,13 @@ namespace PDFEncoder
             clrB.R = 0x0;
             clrB.G = 0x0;
             clrB.B = 0x0;
-            imageViewerControl1.PdfAuthor = "My Author";//For Author
-            imageViewerControl1.PdfProducer = "My Producer"; //For Producer
-            imageViewerControl1.PdfTitle = "My Title"; //For Title
-            imageViewerControl1.PdfSubject = "My Subject"; //For Subject
-            imageViewerControl1.PdfKeywords = "My Keywords"; //For Keywords
+            ucImageViewer.PdfAuthor = "My Author";//For Author
+            ucImageViewer.PdfProducer = "My Producer"; //For Producer
+            ucImageViewer.PdfTitle = "My Title"; //For Title
+            ucImageViewer.PdfSubject = "My Subject"; //For Subject
+            ucImageViewer.PdfKeywords = "My Keywords"; //For Keywords
             // DateTime.Now already has Local kind, so ToLocalTime returns the same value.
-            imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
+            ucImageViewer.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
             // The file is chosen before any page is added, so a cancelled dialog leaves no pages
             // pending for the next save.
@@ -193,7 +193,7 @@ namespace PDFEncoder
             // Pages build up in the control and reach a file only through PDFCreateFile. This one
             // holds the image at the origin at 320x240 and two lines of 10-point Arial at (30,30)
             // on a 1024x700 page.
-            imageViewerControl1.PDFAddImageAndText(wbitmap, new Point(0, 0), 320, 240, "This is sample text 1\nThis is sample text 2", new FontFamily("Arial"), 10, clrB, new Point(30, 30), 1024, 700); //Add the first page
+            ucImageViewer.PDFAddImageAndText(wbitmap, new Point(0, 0), 320, 240, "This is sample text 1\nThis is sample text 2", new FontFamily("Arial"), 10, clrB, new Point(30, 30), 1024, 700); //Add the first page
 
 
 
@@ -204,7 +204,7 @@ namespace PDFEncoder
 
             // Integer arithmetic centres the image: x = 1024/2 - 320/2 = 352, y = 700/2 - 240/2 =
             // 230.
-            imageViewerControl1.PDFAddImageAndText(wbitmap, new Point((PaperWidth / 2 - ImageWidth / 2), (PaperHeight / 2 - ImageHeight / 2)), ImageWidth, ImageHeight, "Hello 123456789", new FontFamily("Arial"), 40, clrB, new Point(30, 30), PaperWidth, PaperHeight);//Add the second pages
+            ucImageViewer.PDFAddImageAndText(wbitmap, new Point((PaperWidth / 2 - ImageWidth / 2), (PaperHeight / 2 - ImageHeight / 2)), ImageWidth, ImageHeight, "Hello 123456789", new FontFamily("Arial"), 40, clrB, new Point(30, 30), PaperWidth, PaperHeight);//Add the second pages
 
 
             clrF.A = 255;
@@ -213,7 +213,7 @@ namespace PDFEncoder
             clrF.B = 255;
 
             Stream stream = dialog.OpenFile();
-            imageViewerControl1.PDFCreateFile(stream);
+            ucImageViewer.PDFCreateFile(stream);
             stream.Close();
 
         }
@@ -243,7 +243,7 @@ namespace PDFEncoder
                 return;
             }
 
-            imageViewerControl1.PDFAddText("testing1\ntesting2\ntesting3", new FontFamily("Arial"), 10, clrF, clrB, new Point(30, 30), 640, 480);
+            ucImageViewer.PDFAddText("testing1\ntesting2\ntesting3", new FontFamily("Arial"), 10, clrF, clrB, new Point(30, 30), 640, 480);
 
             // Color is a struct passed by value, so reassigning clrF and clrB here leaves the
             // first page unchanged.
@@ -256,29 +256,29 @@ namespace PDFEncoder
             clrB.R = 200;
             clrB.G = 0;
             clrB.B = 0;
-            imageViewerControl1.PdfAuthor = "My Author";
-            imageViewerControl1.PdfProducer = "My Producer";
-            imageViewerControl1.PdfTitle = "My Title";
-            imageViewerControl1.PdfSubject = "My Subject";
-            imageViewerControl1.PdfKeywords = "My Keywords";
-            imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
+            ucImageViewer.PdfAuthor = "My Author";
+            ucImageViewer.PdfProducer = "My Producer";
+            ucImageViewer.PdfTitle = "My Title";
+            ucImageViewer.PdfSubject = "My Subject";
+            ucImageViewer.PdfKeywords = "My Keywords";
+            ucImageViewer.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
             // This page is 1000 wide, so text starting at x = 500 still has 500 units of room.
-            imageViewerControl1.PDFAddText("testing4\ntesting5\ntesting6", new FontFamily("Arial"), 20, clrF, clrB, new Point(500, 30), 1000, 480);
+            ucImageViewer.PDFAddText("testing4\ntesting5\ntesting6", new FontFamily("Arial"), 20, clrF, clrB, new Point(500, 30), 1000, 480);
            
 
             Stream stream = dialog.OpenFile();
-            imageViewerControl1.PDFCreateFile(stream);
+            ucImageViewer.PDFCreateFile(stream);
             stream.Close();
         }
 
         private void btnAddImage_Click(object sender, RoutedEventArgs e)
         {
-            imageViewerControl1.PdfAuthor = "My Author";
-            imageViewerControl1.PdfProducer = "My Producer";
-            imageViewerControl1.PdfTitle = "My Title";
-            imageViewerControl1.PdfSubject = "My Subject";
-            imageViewerControl1.PdfKeywords = "My Keywords";
-            imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
+            ucImageViewer.PdfAuthor = "My Author";
+            ucImageViewer.PdfProducer = "My Producer";
+            ucImageViewer.PdfTitle = "My Title";
+            ucImageViewer.PdfSubject = "My Subject";
+            ucImageViewer.PdfKeywords = "My Keywords";
+            ucImageViewer.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
             // The file is chosen before any page is added, so a cancelled dialog leaves no pages
             // pending for the next save.
@@ -291,19 +291,19 @@ namespace PDFEncoder
 
             // Both pages are 1024x768; the first holds the image at 320x240 in the top-left
             // corner, the second stretches it over the whole page.
-            imageViewerControl1.PDFAddImage(wbitmap, new Point(0, 0), 320, 240,1024,768);//Add first page 
+            ucImageViewer.PDFAddImage(wbitmap, new Point(0, 0), 320, 240,1024,768);//Add first page 
 
 
-            imageViewerControl1.PDFAddImage(wbitmap, new Point(0, 0), 1024, 768, 1024,768);//Add second page 
+            ucImageViewer.PDFAddImage(wbitmap, new Point(0, 0), 1024, 768, 1024,768);//Add second page 
 
             Stream stream = dialog.OpenFile();
-            imageViewerControl1.PDFCreateFile(stream);
+            ucImageViewer.PDFCreateFile(stream);
             stream.Close();
         }
 
         private void btnCurrentImageWithAddedPage_Click(object sender, RoutedEventArgs e)
         {
-            WriteableBitmap wBitmap = imageViewerControl1.GetCurrentImage();
+            WriteableBitmap wBitmap = ucImageViewer.GetCurrentImage();
             // GetCurrentImage returns null when no image has been loaded; its result is only
             // checked here, and the page added below uses the wbitmap field.
             if (wBitmap == null)
@@ -340,12 +340,12 @@ namespace PDFEncoder
             clrB.G = 0;
             clrB.B = 0;
 
-            imageViewerControl1.PdfAuthor = "My Author";
-            imageViewerControl1.PdfProducer = "My Producer";
-            imageViewerControl1.PdfTitle = "My Title";
-            imageViewerControl1.PdfSubject = "My Subject";
-            imageViewerControl1.PdfKeywords = "My Keywords";
-            imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
+            ucImageViewer.PdfAuthor = "My Author";
+            ucImageViewer.PdfProducer = "My Producer";
+            ucImageViewer.PdfTitle = "My Title";
+            ucImageViewer.PdfSubject = "My Subject";
+            ucImageViewer.PdfKeywords = "My Keywords";
+            ucImageViewer.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
             
          
@@ -357,10 +357,10 @@ namespace PDFEncoder
                 stream=dialog.OpenFile();
 
                 // Takes no stream; nothing reaches the chosen file until PDFCreateFile below.
-                imageViewerControl1.SavetoMultiPagePdfEx();
-                imageViewerControl1.PDFAddImageAndText(wbitmap, new Point(0, 0), 320, 240, "This is sample text 1\nThis is sample text 2", new FontFamily("Arial"), 10, clrB, new Point(30, 30), 1024, 700);
+                ucImageViewer.SavetoMultiPagePdfEx();
+                ucImageViewer.PDFAddImageAndText(wbitmap, new Point(0, 0), 320, 240, "This is sample text 1\nThis is sample text 2", new FontFamily("Arial"), 10, clrB, new Point(30, 30), 1024, 700);
 
-                imageViewerControl1.PDFCreateFile(stream);
+                ucImageViewer.PDFCreateFile(stream);
 
 
                 stream.Close();
@@ -373,7 +373,7 @@ namespace PDFEncoder
         {
             // Same null check as in the previous handler; the inserted page again uses the wbitmap
             // field.
-            WriteableBitmap wBitmap = imageViewerControl1.GetCurrentImage();
+            WriteableBitmap wBitmap = ucImageViewer.GetCurrentImage();
             if (wBitmap == null)
             {
                 MessageBox.Show("Please load the image first");
@@ -381,12 +381,12 @@ namespace PDFEncoder
             }
 
            
-            imageViewerControl1.PdfAuthor = "My Author";
-            imageViewerControl1.PdfProducer = "My Producer";
-            imageViewerControl1.PdfTitle = "My Title";
-            imageViewerControl1.PdfSubject = "My Subject";
-            imageViewerControl1.PdfKeywords = "My Keywords";
-            imageViewerControl1.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
+            ucImageViewer.PdfAuthor = "My Author";
+            ucImageViewer.PdfProducer = "My Producer";
+            ucImageViewer.PdfTitle = "My Title";
+            ucImageViewer.PdfSubject = "My Subject";
+            ucImageViewer.PdfKeywords = "My Keywords";
+            ucImageViewer.PdfCreationDate = DateTime.Now.ToLocalTime(); //For CreationDate
 
             Color clrF = new Color();
             Color clrB = new Color();
@@ -423,7 +423,7 @@ namespace PDFEncoder
             {
                 stream = dialog.OpenFile();
 
-                imageViewerControl1.SavetoMultiPagePdfEx();
+                ucImageViewer.SavetoMultiPagePdfEx();
 
 
                 int PaperWidth = 1024; //The paper width for the second page
@@ -434,12 +434,12 @@ namespace PDFEncoder
 
                 // Same centring as in Add Image and Text, placing the image at (352, 230) on the
                 // 1024x700 page.
-                imageViewerControl1.PDFInsertImageAndText(0,wbitmap, new Point((PaperWidth/2-ImageWidth/2), (PaperHeight/2-ImageHeight/2)), ImageWidth, ImageHeight, "www.sample-site.example", new FontFamily("Arial"), 40, clrB, new Point(30, 30), PaperWidth, PaperHeight);
+                ucImageViewer.PDFInsertImageAndText(0,wbitmap, new Point((PaperWidth/2-ImageWidth/2), (PaperHeight/2-ImageHeight/2)), ImageWidth, ImageHeight, "www.sample-site.example", new FontFamily("Arial"), 40, clrB, new Point(30, 30), PaperWidth, PaperHeight);
                 //We insert image and text object on page 0 (first page)
 
-                imageViewerControl1.PdfInsertText(1,"Insert page 2", new FontFamily("Arial"), 30,Colors.Blue,Colors.Red, new Point(10, 10),1000,800);
+                ucImageViewer.PdfInsertText(1,"Insert page 2", new FontFamily("Arial"), 30,Colors.Blue,Colors.Red, new Point(10, 10),1000,800);
                 //We insert text to page 1 (second page)
-                imageViewerControl1.PDFCreateFile(stream);
+                ucImageViewer.PDFCreateFile(stream);
 
                 stream.Close();
             }
