@@ -76,14 +76,14 @@ namespace Display
             {
                 return;
             }
-            var w = new SaveFileDialog();
-            w.Filter = "Bmp File(*.bmp)|*.bmp";
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Bmp File(*.bmp)|*.bmp";
             // ShowDialog returns bool?. Comparing with true treats cancel and null alike.
-            if (w.ShowDialog() == true)
+            if (dialog.ShowDialog() == true)
             {
                 // The stream comes from the user's chosen file and is closed here once the save
                 // call returns.
-                var stream = w.OpenFile();
+                var stream = dialog.OpenFile();
                 var img = ucImageViewer.GetCurrentImage();
                 ucImageViewer.SaveBmp(stream, img);
                 stream.Close();
@@ -96,11 +96,11 @@ namespace Display
             {
                 return;
             }
-            var w = new SaveFileDialog();
-            w.Filter = "Jpeg File(*.jpg)|*.jpg";
-            if (w.ShowDialog() == true)
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Jpeg File(*.jpg)|*.jpg";
+            if (dialog.ShowDialog() == true)
             {
-                var stream = w.OpenFile();
+                var stream = dialog.OpenFile();
                 var img = ucImageViewer.GetCurrentImage();
                 ucImageViewer.SaveJpeg(stream, img);
                 stream.Close();
@@ -113,11 +113,11 @@ namespace Display
             {
                 return;
             }
-            var w = new SaveFileDialog();
-            w.Filter = "Png File(*.png)|*.png";
-            if (w.ShowDialog() == true)
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Png File(*.png)|*.png";
+            if (dialog.ShowDialog() == true)
             {
-                var stream = w.OpenFile();
+                var stream = dialog.OpenFile();
                 var img = ucImageViewer.GetCurrentImage();
                 ucImageViewer.SavePng(stream, img);
                 stream.Close();
@@ -129,11 +129,10 @@ namespace Display
             // Must be reset at the end. If it stayed false, slider moves would stop zooming the
             // viewer.
             _checkValueChange = false;
-            double ok = e.Value;
             // Only values whose text starts with a digit reach the slider. For example "1.5"
             // passes, while "-0.5", "NaN" and "Infinity" start with '-', 'N' or 'I' and are
             // skipped.
-            if (Convert.ToChar(ok.ToString().Substring(0, 1)) <= '9')
+            if (Convert.ToChar(e.Value.ToString().Substring(0, 1)) <= '9')
             {
                 if (Convert.ToChar(e.Value.ToString().Substring(0, 1)) >= '0')
                 {
@@ -145,11 +144,11 @@ namespace Display
 
         private void btnSaveBySizeBmp_Click(object sender, RoutedEventArgs e)
         {
-            var w = new SaveFileDialog();
-            w.Filter = "Bmp File(*.bmp)|*.bmp";
-            if (w.ShowDialog() == true)
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Bmp File(*.bmp)|*.bmp";
+            if (dialog.ShowDialog() == true)
             {
-                using (var stream = w.OpenFile())
+                using (var stream = dialog.OpenFile())
                 {
                     var img = ucImageViewer.GetCurrentImage();
                     // The output size is fixed at 100 and 100 rather than taken from the UI.
@@ -160,11 +159,11 @@ namespace Display
 
         private void btnSaveBySizeJpeg_Click(object sender, RoutedEventArgs e)
         {
-            var w = new SaveFileDialog();
-            w.Filter = "Jpeg File(*.jpg)|*.jpg";
-            if (w.ShowDialog() == true)
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Jpeg File(*.jpg)|*.jpg";
+            if (dialog.ShowDialog() == true)
             {
-                using (var stream = w.OpenFile())
+                using (var stream = dialog.OpenFile())
                 {
                     var img = ucImageViewer.GetCurrentImage();
                     ucImageViewer.SaveBySizeJpeg(stream, img, 100, 100);
@@ -174,11 +173,11 @@ namespace Display
 
         private void btnSaveBySizePng_Click(object sender, RoutedEventArgs e)
         {
-            var w = new SaveFileDialog();
-            w.Filter = "Png File(*.png)|*.png";
-            if (w.ShowDialog() == true)
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Png File(*.png)|*.png";
+            if (dialog.ShowDialog() == true)
             {
-                using (var stream = w.OpenFile())
+                using (var stream = dialog.OpenFile())
                 {
                     var img = ucImageViewer.GetCurrentImage();
                     // This PNG copy uses 500 and 350, unlike the 100 and 100 used for BMP and JPEG.
@@ -193,11 +192,11 @@ namespace Display
             // chosen for nothing.
             if (ucImageViewer.IsDrawSelectionRect)
             {
-                var w = new SaveFileDialog();
-                w.Filter = "Bmp File(*.bmp)|*.bmp";
-                if (w.ShowDialog() == true)
+                var dialog = new SaveFileDialog();
+                dialog.Filter = "Bmp File(*.bmp)|*.bmp";
+                if (dialog.ShowDialog() == true)
                 {
-                    var stream = w.OpenFile();
+                    var stream = dialog.OpenFile();
                     ucImageViewer.CropToBmp(stream);
                     stream.Close();
                 }
@@ -210,11 +209,11 @@ namespace Display
         {
             if (ucImageViewer.IsDrawSelectionRect)
             {
-                var w = new SaveFileDialog();
-                w.Filter = "Jpeg File(*.jpg)|*.jpg";
-                if (w.ShowDialog() == true)
+                var dialog = new SaveFileDialog();
+                dialog.Filter = "Jpeg File(*.jpg)|*.jpg";
+                if (dialog.ShowDialog() == true)
                 {
-                    var stream = w.OpenFile();
+                    var stream = dialog.OpenFile();
                     ucImageViewer.CropToJpeg(stream);
                     stream.Close();
                 }
@@ -227,11 +226,11 @@ namespace Display
         {
             if (ucImageViewer.IsDrawSelectionRect)
             {
-                var w = new SaveFileDialog();
-                w.Filter = "Png File(*.png)|*.png";
-                if (w.ShowDialog() == true)
+                var dialog = new SaveFileDialog();
+                dialog.Filter = "Png File(*.png)|*.png";
+                if (dialog.ShowDialog() == true)
                 {
-                    var stream = w.OpenFile();
+                    var stream = dialog.OpenFile();
                     ucImageViewer.CropToPng(stream);
                     stream.Close();
                 }
