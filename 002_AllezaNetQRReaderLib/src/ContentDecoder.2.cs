@@ -8,9 +8,9 @@ namespace Alleza.Net.QRReaderLib
 		public VERSIONINFO versioninfo = new VERSIONINFO();
 
 
-		private const int QR_VRESION_S = 0;
-		private const int QR_VRESION_M = 1;
-		private const int QR_VRESION_L = 2;
+		private const int QR_VERSION_S = 0;
+		private const int QR_VERSION_M = 1;
+		private const int QR_VERSION_L = 2;
 
 		private const int QR_LEVEL_L = 0;
 		private const int QR_LEVEL_M = 1;
