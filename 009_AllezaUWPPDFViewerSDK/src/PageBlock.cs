@@ -224,15 +224,14 @@ namespace Alleza.UWP.PDFViewerSDK
 
 		public async Task cleanupAsync()
 		{
-			await cleanupStage1Async();
-			await cleanupStage2Async();
+			await cancelAndUnloadPagesAsync();
+			await cleanupImagesAsync();
 		}
 
 		public bool hasPageNumber(int pageNumber)
 		{
-			return ((pageNumber >= StartPageNumber) 
-				&& (pageNumber < StartPageNumber + Columns))
-				? true : false;
+			return (pageNumber >= StartPageNumber) 
+				&& (pageNumber < StartPageNumber + Columns);
 		}
 		
 		#region Private methods
@@ -257,7 +256,7 @@ namespace Alleza.UWP.PDFViewerSDK
 			return stream;
 		}
 
-		private async Task cleanupStage1Async()
+		private async Task cancelAndUnloadPagesAsync()
 		{
 			// set stop flag
 			CancelDraw = true;
@@ -295,7 +294,7 @@ namespace Alleza.UWP.PDFViewerSDK
 			}
 		}
 
-		private async Task cleanupStage2Async()
+		private async Task cleanupImagesAsync()
 		{
 			// Image view models are bound to the view, so cleanup runs on the UI thread.
 			await CoreApplication.MainView.CoreWindow.Dispatcher.RunAsync(CoreDispatcherPriority.Normal,
