@@ -1,8 +1,7 @@
 namespace Alleza.Net.Read1DBarcode
 {
     /// <summary>
-    /// The symbology that CBarcodeType.CheckType finds; ReadBarcode.DecodeBC switches on these
-    /// numbers.
+    /// The symbology that CBarcodeType.CheckType finds; ReadBarcode.DecodeBC switches on it.
     /// </summary>
     enum BarcodeType
     {

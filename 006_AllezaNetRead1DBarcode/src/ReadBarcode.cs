@@ -234,56 +234,56 @@ namespace Alleza.Net.Read1DBarcode
             string strType = "";
             CBarcodeType BCType = new CBarcodeType();
             int nBarType = BCType.CheckType(strBCBin);
-            // The case numbers must match the BarcodeType values returned by CheckType.
-            switch (nBarType)
+            // CheckType returns a BarcodeType value as a number.
+            switch ((BarcodeType)nBarType)
             {
-                case 1:
+                case BarcodeType.Code39Type:
                     CCode39Decoder Decoder39 = new CCode39Decoder();
                     strResult = Decoder39.Decode(strBCBin);
                     strType = "Code39";
                     break;
-                case 6:
+                case BarcodeType.CodaBarType:
                     CCodaBarDecoder DecoderCodaBar = new CCodaBarDecoder();
                     strResult = DecoderCodaBar.Decode(strBCBin);
                     strType = "Codabar";
                     break;
-                case 2:
+                case BarcodeType.Code11Type:
                     CCode11Decoder Decoder11 = new CCode11Decoder();
                     strResult = Decoder11.Decode(strBCBin);
                     strType = "Code11";
                     break;
-                case 7:
+                case BarcodeType.Code128Type:
                     CCode128Decoder Decoder128 = new CCode128Decoder();
                     Decoder128.InitValue();
                     strResult = Decoder128.Decode(strBCBin);
                     strType = "Code128";
                     break;
-                case 8:
+                case BarcodeType.EanupcaType:
                     CEanUpcaDecoder DecoderEAN = new CEanUpcaDecoder();
                     strResult = DecoderEAN.Decode(strBCBin);
                     strType = DecoderEAN.strType; //EAN13 or UPCA
                     break;
-                case 3:
+                case BarcodeType.Code25IntType:
                     CCode25IntDecoder Decoder25int = new CCode25IntDecoder();
                     strResult = Decoder25int.Decode(strBCBin);
                     strType = "Interleaved25";
                     break;
-                case 4:
+                case BarcodeType.Code25IndType:
                     CCode25IndDecoder Decoder25ind = new CCode25IndDecoder();
                     strResult = Decoder25ind.Decode(strBCBin);
                     strType = "Industrial25";
                     break;
-                case 5:
+                case BarcodeType.MatrixType:
                     CMatrix25Decoder DecoderMatrix = new CMatrix25Decoder();
                     strResult = DecoderMatrix.Decode(strBCBin);
                     strType = "Matrix25";
                     break;
-                case 9:
+                case BarcodeType.Upce:
                     CUpceDecoder DecoderUPCE = new CUpceDecoder();
                     strResult = DecoderUPCE.Decode(strBCBin);
                     strType = "UPC-E";
                     break;
-                case 0:
+                case BarcodeType.ErrorType:
                     strResult = "";
                     break;
                 default:
