@@ -63,10 +63,10 @@ namespace Alleza.Net.QRReaderLib
 
 			switch (m_nLevel)
 			{
-				case 1: m_nLevel = 0; break;
-				case 0: m_nLevel = 1; break;
-				case 3: m_nLevel = 2; break;
-				case 2: m_nLevel = 3; break;
+				case QR_LEVEL_M: m_nLevel = QR_LEVEL_L; break;
+				case QR_LEVEL_L: m_nLevel = QR_LEVEL_M; break;
+				case QR_LEVEL_H: m_nLevel = QR_LEVEL_Q; break;
+				case QR_LEVEL_Q: m_nLevel = QR_LEVEL_H; break;
 			}
 
 			m_nMaskingNo = nFormatInfo & 7;
@@ -117,7 +117,7 @@ namespace Alleza.Net.QRReaderLib
 
 		public void GetCodeWord()
 		{
-			m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
+			m_ncAllCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncAllCodeWord;
 			int xx;
 			for (xx = 0; xx < m_ncAllCodeWord; xx++)
 			{
@@ -365,22 +365,22 @@ namespace Alleza.Net.QRReaderLib
 				m_CodeData[i, 6] = NOT_DATA;
 			}
 
-			for (i = 0; i < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint; i++)
+			for (i = 0; i < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint; i++)
 			{
 				int m, n;
-				if (i < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint - 1)
+				if (i < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint - 1)
 				{
 					for (m = -2; m <= 2; m++)
 						for (n = -2; n <= 2; n++)
-							m_CodeData[6 + m, versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + n] = NOT_DATA;
+							m_CodeData[6 + m, versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + n] = NOT_DATA;
 					for (m = -2; m <= 2; m++)
 						for (n = -2; n <= 2; n++)
-							m_CodeData[versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + m, 6 + n] = NOT_DATA;
+							m_CodeData[versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + m, 6 + n] = NOT_DATA;
 				}
-				for (int j = 0; j < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint; j++)
+				for (int j = 0; j < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint; j++)
 					for (m = -2; m <= 2; m++)
 						for (n = -2; n <= 2; n++)
-							m_CodeData[versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + m, versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[j] + n] = NOT_DATA;
+							m_CodeData[versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + m, versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[j] + n] = NOT_DATA;
 			}
 		}
 		public void SetFormatPattern()
@@ -553,11 +553,11 @@ namespace Alleza.Net.QRReaderLib
 		public bool CorrectDataBlocks()
 		{
 			int j, i, nErrorCorrectCode, cnt0 = 0, cnt1 = 0;
-			m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
-			m_ncDataCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncDataCodeWord[m_nLevel];
+			m_ncAllCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncAllCodeWord;
+			m_ncDataCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncDataCodeWord[m_nLevel];
 			m_ncRSCodeWord = m_ncAllCodeWord - m_ncDataCodeWord;
 
-			int ncRSBlock = versioninfo.QR_VersonInfo[m_nVersion].RS_BlockInfo1[m_nLevel].ncRSBlock;
+			int ncRSBlock = versioninfo.QR_VersionInfo[m_nVersion].RS_BlockInfo1[m_nLevel].ncRSBlock;
 
 			int RSBlockOrder = ncRSBlock;
 

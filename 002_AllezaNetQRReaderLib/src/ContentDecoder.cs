@@ -75,7 +75,7 @@ namespace Alleza.Net.QRReaderLib
             // The format bits were read from the grid before mask removal, because they carry
             // their own fixed mask. The raw 2-bit level (0 M, 1 L, 2 H, 3 Q) is reordered to L, M,
             // Q, H (0..3), the order used to index ncDataCodeWord and RS_BlockInfo1.
-            m_nLevel = (int)((nFormatInfo & 0x18) >> 3);
+            m_nLevel = (nFormatInfo & 0x18) >> 3;
             switch (m_nLevel)
             {
                 case QR_LEVEL_M: m_nLevel = QR_LEVEL_L; break;
@@ -139,7 +139,7 @@ namespace Alleza.Net.QRReaderLib
         //--------------------------------------------------------------------//
         public void GetCodeWord()
         {
-            m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
+            m_ncAllCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncAllCodeWord;
 
             int i;
             for (i = 0; i < m_ncAllCodeWord; i++)
@@ -446,35 +446,35 @@ namespace Alleza.Net.QRReaderLib
                 m_CodeData[6, i] = NOT_DATA;
                 m_CodeData[i, 6] = NOT_DATA;
             }
-            for (i = 0; i < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint; i++)
+            for (i = 0; i < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint; i++)
             {
                 // Patterns centred on index 6 are placed for every point except the last.
-                if (i < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint - 1)
+                if (i < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint - 1)
                 {
                     for (int j = -2; j <= 2; j++)
                     {
                         for (int k = -2; k <= 2; k++)
                         {
-                            m_CodeData[6 + j, versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + k] = NOT_DATA;
+                            m_CodeData[6 + j, versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + k] = NOT_DATA;
                         }
                     }
                     for (int j = -2; j <= 2; j++)
                     {
                         for (int k = -2; k <= 2; k++)
                         {
-                            m_CodeData[versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + j, 6 + k] = NOT_DATA;
+                            m_CodeData[versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + j, 6 + k] = NOT_DATA;
                         }
                     }
                 }
                 // Every pair of points gets a 5x5 block. Marking a module that is already reserved
                 // is harmless.
-                for (int l = 0; l < versioninfo.QR_VersonInfo[m_nVersion].ncAlignPoint; l++)
+                for (int l = 0; l < versioninfo.QR_VersionInfo[m_nVersion].ncAlignPoint; l++)
                 {
                     for (int j = -2; j <= 2; j++)
                     {
                         for (int k = -2; k <= 2; k++)
                         {
-                            m_CodeData[versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[i] + j, versioninfo.QR_VersonInfo[m_nVersion].nAlignPoint[l] + k] = NOT_DATA;
+                            m_CodeData[versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[i] + j, versioninfo.QR_VersionInfo[m_nVersion].nAlignPoint[l] + k] = NOT_DATA;
                         }
                     }
                 }
@@ -705,12 +705,12 @@ namespace Alleza.Net.QRReaderLib
         public bool CorrectDataBlocks()
         {
             //ブロック数取得
-            m_ncAllCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncAllCodeWord;
+            m_ncAllCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncAllCodeWord;
             // ParseDataCodeWord is bounded by this count, so it must run after this method.
-            m_ncDataCodeWord = versioninfo.QR_VersonInfo[m_nVersion].ncDataCodeWord[m_nLevel];
+            m_ncDataCodeWord = versioninfo.QR_VersionInfo[m_nVersion].ncDataCodeWord[m_nLevel];
             m_ncRSCodeWord = m_ncAllCodeWord - m_ncDataCodeWord;
 
-            int nBlocks = versioninfo.QR_VersonInfo[m_nVersion].RS_BlockInfo1[m_nLevel].ncRSBlock;
+            int nBlocks = versioninfo.QR_VersionInfo[m_nVersion].RS_BlockInfo1[m_nLevel].ncRSBlock;
             // Every block gets an equal share of the EC codewords, m_ncRSCodeWord / nBlocks.
             int nInterleaveBlocks = nBlocks;
             //RSブロックのサイズ
