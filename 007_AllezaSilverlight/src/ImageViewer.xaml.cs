@@ -189,21 +189,21 @@ namespace Alleza.Silverlight
             if (args.NewValue != null)
             {
                 ImageViewerControl control = sender as ImageViewerControl;
-                ThumbnailListAlignment tat = (ThumbnailListAlignment)args.NewValue;
-                if (tat == ThumbnailListAlignment.None)
+                ThumbnailListAlignment alignment = (ThumbnailListAlignment)args.NewValue;
+                if (alignment == ThumbnailListAlignment.None)
                 {
                     control.ThumbnailRegion.Visibility = Visibility.Collapsed;
                     control.ListBoxWidth = 0;
                     control.m_bIsListSelRight = false;
                 }
-                else if (tat == ThumbnailListAlignment.Left)
+                else if (alignment == ThumbnailListAlignment.Left)
                 {
                     control.ThumbnailRegion.Visibility = Visibility.Visible;
                     Grid.SetColumn(control.ThumbnailRegion, 0);
                     control.ListBoxWidth = control.ListBoxOriWidth;
                     control.m_bIsListSelRight = false;
                 }
-                else if (tat == ThumbnailListAlignment.Right)
+                else if (alignment == ThumbnailListAlignment.Right)
                 {
                     control.ThumbnailRegion.Visibility = Visibility.Visible;
                     Grid.SetColumn(control.ThumbnailRegion, 4);
@@ -452,24 +452,24 @@ namespace Alleza.Silverlight
             int result_len = result_Width * bmp.PixelHeight;
             byte[] Result = new byte[result_len];
             int addSrc = 0;
-            int addResu = 0;
+            int addResult = 0;
             int Sum = 0;
             byte PowSum = 0;
             int nPower = 128;
-            int _Height = bmp.PixelHeight;
-            int _Width = bmp.PixelWidth;
+            int height = bmp.PixelHeight;
+            int width = bmp.PixelWidth;
             // Threshold on the sum of three 0..255 channels, so the sum ranges 0..765 and 500 sits
             // about two thirds of the way up.
             int nThreshold = 500;
-            for (int h = 0; h < _Height; h++)
+            for (int h = 0; h < height; h++)
             {
                 // Each row starts at a fixed offset in both buffers, so the padding byte at the
                 // end of each output row never carries into the next row.
                 addSrc = h * SrcStride;
-                addResu = h * result_Width;
+                addResult = h * result_Width;
                 PowSum = 0;
                 nPower = 128;
-                for (int w = 0; w < _Width; w++)
+                for (int w = 0; w < width; w++)
                 {
                     Sum = Src[addSrc] + Src[addSrc + 1] + Src[addSrc + 2];
                     if (Sum > nThreshold)
@@ -480,8 +480,8 @@ namespace Alleza.Silverlight
                     // the mask restarts at 128 for the next eight pixels.
                     if (nPower == 1)
                     {
-                        Result[addResu] = PowSum;
-                        addResu++;
+                        Result[addResult] = PowSum;
+                        addResult++;
                         PowSum = 0;
                         nPower = 128;
                     }
@@ -498,7 +498,7 @@ namespace Alleza.Silverlight
                 // is back at 128 and nothing more is written.
                 if (nPower != 128)
                 {
-                    Result[addResu] = PowSum;
+                    Result[addResult] = PowSum;
                 }
 
             }
