@@ -2539,22 +2539,22 @@ namespace Alleza.Silverlight
 
 
             int len = strText.Length;
-            string dStr = "";
+            string line = "";
             string Ending = strText.Substring(len - 1, 1);
             for (int i = 0; i < len; i++)
             {
-                string istr = strText.Substring(i, 1);
-                if (istr == "\n")
+                string character = strText.Substring(i, 1);
+                if (character == "\n")
                 {
-                    strTextList.Add(dStr);
-                    dStr = "";
+                    strTextList.Add(line);
+                    line = "";
                     continue;
                 }
-                dStr = dStr + istr;
+                line = line + character;
             }
             if (Ending != "\n")
             {
-                strTextList.Add(dStr);
+                strTextList.Add(line);
             }
 
             int lineCount = strTextList.Count;
@@ -2847,22 +2847,22 @@ namespace Alleza.Silverlight
             XSolidBrush brush = new XSolidBrush(new XColor() { A = FontColor.A, B = FontColor.B, G = FontColor.G, R = FontColor.R });
 
             int len = strText.Length;
-            string dStr = "";
+            string line = "";
             string Ending = strText.Substring(len - 1, 1);
             for (int i = 0; i < len; i++)
             {
-                string istr = strText.Substring(i, 1);
-                if (istr == "\n")
+                string character = strText.Substring(i, 1);
+                if (character == "\n")
                 {
-                    strTextList.Add(dStr);
-                    dStr = "";
+                    strTextList.Add(line);
+                    line = "";
                     continue;
                 }
-                dStr = dStr + istr;
+                line = line + character;
             }
             if (Ending != "\n")
             {
-                strTextList.Add(dStr);
+                strTextList.Add(line);
             }
 
             int lineCount = strTextList.Count;
@@ -3238,13 +3238,13 @@ namespace Alleza.Silverlight
                     {
                         return;
                     }
-                    double ow = _currentImage.PixelWidth / ImageWidth;
-                    double oh = _currentImage.PixelHeight / ImageHeight;
+                    double scaleX = _currentImage.PixelWidth / ImageWidth;
+                    double scaleY = _currentImage.PixelHeight / ImageHeight;
 
-                    int newWidth = Convert.ToInt32(RectWidth * ow);
-                    int newHeight = Convert.ToInt32(RectHeight * oh);
-                    int nx = Convert.ToInt32(RectCapLeft * ow);
-                    int ny = Convert.ToInt32(RectCapTop * oh);
+                    int newWidth = Convert.ToInt32(RectWidth * scaleX);
+                    int newHeight = Convert.ToInt32(RectHeight * scaleY);
+                    int nx = Convert.ToInt32(RectCapLeft * scaleX);
+                    int ny = Convert.ToInt32(RectCapTop * scaleY);
 
                     // A region that reaches or runs past the right or bottom edge is cut at it. The
                     // bitmap is allocated before the bounds check, so a corner left of or above
@@ -3291,13 +3291,13 @@ namespace Alleza.Silverlight
             }
             // The factor uses this page's pixel size over the size of the image on screen, so the
             // region is kept in proportion across pages of different sizes.
-            double ow = bitmap.PixelWidth / ImageWidth;
-            double oh = bitmap.PixelHeight / ImageHeight;
+            double scaleX = bitmap.PixelWidth / ImageWidth;
+            double scaleY = bitmap.PixelHeight / ImageHeight;
 
-            int newWidth = Convert.ToInt32(RectWidth * ow);
-            int newHeight = Convert.ToInt32(RectHeight * oh);
-            int nx = Convert.ToInt32(RectCapLeft * ow);
-            int ny = Convert.ToInt32(RectCapTop * oh);
+            int newWidth = Convert.ToInt32(RectWidth * scaleX);
+            int newHeight = Convert.ToInt32(RectHeight * scaleY);
+            int nx = Convert.ToInt32(RectCapLeft * scaleX);
+            int ny = Convert.ToInt32(RectCapTop * scaleY);
             // A region that reaches or runs past the page's right or bottom edge is cut at it.
             newWidth = Math.Min(newWidth, bitmap.PixelWidth - nx);
             newHeight = Math.Min(newHeight, bitmap.PixelHeight - ny);
