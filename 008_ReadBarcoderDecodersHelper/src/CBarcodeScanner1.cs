@@ -108,15 +108,15 @@ namespace ReadBarcoderDecoders.Helper
 					// Example: a run of 7 with smallest run 3 and rate 1 gives 2.33, which becomes
 					// 3 ones.
 					float wBlock = (nStop - nBegin) / (nSmallBar * fRate);
-					string BarCount = "";
+					string strBar = "";
 					for (int i = 0; i < wBlock; i++)
-						BarCount = BarCount + "1";
+						strBar = strBar + "1";
 					// At rate 3, any multi-unit run replaces the whole result instead of being
 					// appended.
-					if (fRate == 3 && BarCount.Length > 1)
+					if (fRate == 3 && strBar.Length > 1)
 						strResult = "11";
 					else
-						strResult = strResult + BarCount;
+						strResult = strResult + strBar;
 				}
 				nBegin = strBCBin.IndexOf('y', nStop);
 				if (nBegin == -1)
@@ -125,13 +125,13 @@ namespace ReadBarcoderDecoders.Helper
 				if (nBegin < nStop)
 				{
 					float wBlock = (nStop - nBegin) / (nSmallSpace * fRate);
-					string BarSpace = "";
+					string strSpace = "";
 					for (int i = 0; i < wBlock; i++)
-						BarSpace = BarSpace + "0";
-					if (fRate == 3 && BarSpace.Length > 1)
+						strSpace = strSpace + "0";
+					if (fRate == 3 && strSpace.Length > 1)
 						strResult = "00";
 					else
-						strResult = strResult + BarSpace;
+						strResult = strResult + strSpace;
 				}
 			}
 			return strResult;

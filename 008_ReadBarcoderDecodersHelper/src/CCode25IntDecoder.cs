@@ -14,22 +14,22 @@ namespace ReadBarcoderDecoders.Helper
 			//decode data
 			for (int i = 0; i < strCalc.Length; i += 10)
 			{
-				string strExtrDecodeterm1 = "";
-				string strExtrDecodeterm2 = "";
+				string strBars = "";
+				string strSpaces = "";
 
 				//Loop through ten elements
 				for (int j = 0; j < 10; j += 2)
 					//create 5 element string of every second element
-					strExtrDecodeterm1 += strCalc.SubstringEx(i + j, 1);
+					strBars += strCalc.SubstringEx(i + j, 1);
 				//parse 5 element bin string
-				strResult += parsePattern(strExtrDecodeterm1);
+				strResult += parsePattern(strBars);
 
 				//Loop through ten elements
 				for (int j = 1; j < 10; j += 2)
 					//create 5 element string of every second element
-					strExtrDecodeterm2 += strCalc.SubstringEx(i + j, 1);
+					strSpaces += strCalc.SubstringEx(i + j, 1);
 				//parse 5 element bin string
-				strResult += parsePattern(strExtrDecodeterm2);
+				strResult += parsePattern(strSpaces);
 			}
 			//return result
 			return strResult;
